@@ -1,0 +1,24 @@
+using UnityEngine;
+
+public class MaterialFadeToAnimation : ObjectAnimation<Material>
+{
+
+    private float targetOpacity;
+    private float originalOpacity;
+    private float elapsedTime;
+    private float duration;
+
+    public MaterialFadeToAnimation(Material material, float duration, float targetOpacity) : base(material)
+    {
+        this.duration = duration;
+        this.targetOpacity = targetOpacity;
+    }
+
+    public override void Start()
+    {
+        elapsedTime = 0;
+        // The starting alpha is taken when the animation starts, not when it is constructed.
+        originalOpacity = obj.color.a;
+    }
+
+}
