@@ -81,7 +81,7 @@ public class CounterDisplay : MonoBehaviour {
 	}
 
 	void ReplaceFont(string fontName) {
-		Vector3 position = text.position;
+		Vector3 position = this.text.position;
 		string text = this.text.text;
 
 		// The old instance is cleared before a new one is made in the other font, keeping text and

@@ -189,7 +189,7 @@ public class Map : AnimatedBehaviour {
             return false;
         }
         Army army = mapPiece.armies[0];
-        if (army.state != Army.State.Location || !army.faction.playerControlled) {
+        if (army.state != Army.State.Normal || !army.faction.playerControlled) {
             return false;
         }
         return true;

@@ -69,14 +69,14 @@ public class MapLoader
 				int armySize;
 				if (armySizeElement != null)
 				{
-					// Army sizes shift by 20% in the player's favour on Easy and against the
+					// Army sizes shift by 20% in the player's favour on Normal and against the
 					// player on RedWedding, truncated: 12 becomes 14 or 10, while any size under 5
 					// stays the same.
 					armySize = Convert.ToInt32(armySizeElement.Value);
 
-					//Increase or decrease army size for easy/hard and special cases for Red Wedding
+					//Increase or decrease army size for Normal and Red Wedding
 					Difficulty difficulty = PlayerData.SharedInstance.GetDifficulty(this.map);
-					if (difficulty == Difficulty.Easy)
+					if (difficulty == Difficulty.Normal)
 					{
 						if (faction.playerControlled)
 						{

@@ -113,7 +113,7 @@ public class Menu : AnimatedBehaviour {
     }
     
     // This function will create an Unity text object given the following text parameters.
-    protected UITextInstance CreateLabel(Vector2 position, string fontName, string text, Color color, UITextAlignMode alignMode) {
+    protected UITextInstance CreateLabel(Vector2 position, string fontName, string text, Color color, UITextAlignMode alignMode = UITextAlignMode.Left) {
     	// Expects a MenuUI object with a UIToolkit child in the scene, and a font texture named
     	// after the font.
     	UIText t = new UIText(GameObject.Find("MenuUI").transform.FindChild("UIToolkit").GetComponent<UIToolkit>(), fontName, fontName + ".png");

@@ -298,7 +298,7 @@ public class PlayerData
 	/// <summary>
 	/// A challenge map always uses the challenge's own difficulty instead of the player's setting.
 	/// </summary>
-	public Difficulty GetDifficulty(Map map)
+	public Difficulty GetDifficulty(Map map = null)
 	{
 		if (map != null && map.challenge != null)
 		{

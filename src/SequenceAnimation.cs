@@ -12,19 +12,19 @@ public class SequenceAnimation : ObjectAnimation<object>
     private int runs = 0;
     private bool repeat;
 
-    public SequenceAnimation(GenericAnimation[] animations) : this(null, false, -1, animations)
+    public SequenceAnimation(params GenericAnimation[] animations) : this(null, false, -1, animations)
     {
     }
 
-    public SequenceAnimation(object target, GenericAnimation[] animations) : this(target, false, -1, animations)
+    public SequenceAnimation(object target, params GenericAnimation[] animations) : this(target, false, -1, animations)
     {
     }
 
-    public SequenceAnimation(object target, bool repeat, GenericAnimation[] animations) : this(target, repeat, -1, animations)
+    public SequenceAnimation(object target, bool repeat, params GenericAnimation[] animations) : this(target, repeat, -1, animations)
     {
     }
     
-    public SequenceAnimation(object target, bool repeat, int totalRuns, GenericAnimation[] animations) : base(target)
+    public SequenceAnimation(object target, bool repeat, int totalRuns, params GenericAnimation[] animations) : base(target)
     {
         this.animations = animations;
         this.repeat = repeat;

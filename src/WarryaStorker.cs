@@ -43,7 +43,7 @@ public class WarryaStorker : MonoBehaviour {
 		
 		// A queued army may have left the tile or changed state since it was queued; it is dropped
 		// and the next one is tried right away.
-		if (army.state != Army.State.IDLE || !mapPiece.armies.Contains(army)) {
+		if (army.state != Army.State.Normal || !mapPiece.armies.Contains(army)) {
 			armiesToAttack.RemoveAt(0);
 			
 			AttackNextArmy(mapPiece);
@@ -68,7 +68,7 @@ public class WarryaStorker : MonoBehaviour {
 					knight.Attack(false, delegate() {
 						// Rechecked at hit time because the army may have moved or changed state
 						// during the fade-in and attack animation.
-						if (army.state == Army.State.IDLE && mapPiece.armies.Contains(army)) {
+						if (army.state == Army.State.Normal && mapPiece.armies.Contains(army)) {
 							mapPiece.OnArmyHit(DataManager.SharedInstance.factions["Grave"], army, 50, false, HitSource.Warrya);
 						}
 						
@@ -90,7 +90,7 @@ public class WarryaStorker : MonoBehaviour {
         armiesToAttack.Clear();
 		
 		foreach (Army army in mapPiece.armies) {
-            if (army.faction.playerControlled == false && army.state == Army.State.IDLE) {
+            if (army.faction.playerControlled == false && army.state == Army.State.Normal) {
 				armiesToAttack.Add(army);
             }
 		}

@@ -1,7 +1,6 @@
 namespace GooglePlayGames.Native
 {
     using GooglePlayGames.BasicApi;
-    using GooglePlayGames.Native.Cwrapper;
 
     /// <summary>
     /// State is written and loaded by int slot. Both calls report through an OnStateLoadedListener.

@@ -1,0 +1,81 @@
+// Stand-in for the game's editor art: the scenes, the prefab references and the animation clips.
+// Scenes hold their controller, SceneTransition and MusicManager (the rest of their layout is
+// blank, but for the world map's scroll); prefabs get the children and clip lists that the code
+// reads; clips play for a fixed time and then send their animation events.
+using System.Linq;
+using UnityEngine;
+
+public static class Assets
+{
+    /// <summary>How long a clip plays before its events are sent.</summary>
+    public const float ClipLength = 0.5f;
+
+    public static void BuildScene(string level)
+    {
+        new GameObject(level + "Controller").AddComponent(typeof(Assets).Assembly.GetType(level + "Controller"));
+        new GameObject("SceneTransition").AddComponent<SceneTransition>();
+        new GameObject("MusicManager").AddComponent<MusicManager>();
+        if (level == "WorldMap")
+        {
+            // Laid out in screen space like the buttons, over the part of the screen that the
+            // controller leaves to the scroll's buttons.
+            GameObject.Find("Scroll").transform.position = new Vector3(434f, -130f, 0f);
+        }
+    }
+
+    /// <summary>Fills the prefab references of a component that the art sets.</summary>
+    public static void OnComponentAdded(Component component)
+    {
+        if (component is Army)
+        {
+            Army army = (Army)component;
+            GameObject knight = new GameObject("Knight");
+            knight.transform.parent = army.transform;
+            army.knight = knight.AddComponent<Knight>();
+            army.knightMovingAudioClips = Clips(3);
+            army.victoryPlayerAudioClips = Clips(3);
+            army.victoryEnemyAudioClips = Clips(3);
+        }
+        else if (component is Map)
+        {
+            ((Map)component).mapVictoryAudioClips = Clips(2);
+        }
+        else if (component is AnimationKnight)
+        {
+            ((AnimationKnight)component).dialogueClips = Clips(9);
+        }
+    }
+
+    /// <summary>The events of the clip that a parameter's new value plays, or null when it plays none.</summary>
+    public static string[] ClipMessages(Animator animator, string parameter, int value)
+    {
+        if (parameter == "State" && Holds<Knight>(animator) && value == (int)Knight.AnimationState.Attacking)
+        {
+            return new[] { "OnBeforeAttackEvent", "OnAfterAttackEvent" };
+        }
+        if (parameter == "State" && Holds<Knight>(animator) && value == (int)Knight.AnimationState.Dying)
+        {
+            return new[] { "OnDeathEvent" };
+        }
+        if (parameter == "State" && Holds<Archer>(animator) && value == (int)Archer.ArcherAnimationState.Defeated)
+        {
+            return new[] { "OnDefeat" };
+        }
+        return null;
+    }
+
+    private static bool Holds<T>(Component component)
+    {
+        return component.gameObject.components.OfType<T>().Any();
+    }
+
+    private static AudioClip[] Clips(int count)
+    {
+        AudioClip[] clips = new AudioClip[count];
+        for (int i = 0; i < count; i++)
+        {
+            clips[i] = new AudioClip();
+        }
+        return clips;
+    }
+}
