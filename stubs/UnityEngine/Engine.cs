@@ -29,6 +29,12 @@ namespace UnityEngine
 
         public static IEnumerable<GameObject> SceneObjects { get { return objects.Where(o => !o.destroyed).ToList(); } }
 
+        /// <summary>The live components of type T in the scene (none is added).</summary>
+        public static List<T> Components<T>() where T : Component
+        {
+            return SceneObjects.SelectMany(o => o.components.OfType<T>()).Where(c => !c.destroyed).ToList();
+        }
+
         /// <summary>Active objects whose sprite is shown and not transparent.</summary>
         public static IEnumerable<GameObject> VisibleSprites()
         {
@@ -54,6 +60,7 @@ namespace UnityEngine
             nextTouches = new Touch[0];
 
             List<MonoBehaviour> behaviours = objects.SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList();
+            behaviours.ForEach(Awake);
             foreach (MonoBehaviour b in behaviours.Where(b => Runs(b) && !b.started).ToList())
             {
                 b.started = true;
@@ -121,10 +128,16 @@ namespace UnityEngine
         internal static void OnComponentAdded(Component component)
         {
             Assets.OnComponentAdded(component);
-            MonoBehaviour behaviour = component as MonoBehaviour;
-            if (behaviour != null && !component.gameObject.isPrefab)
+            Awake(component as MonoBehaviour);
+        }
+
+        /// <summary>Awake runs once, when the behaviour is on an active scene object.</summary>
+        internal static void Awake(MonoBehaviour behaviour)
+        {
+            if (behaviour != null && !behaviour.awoken && !behaviour.gameObject.isPrefab && behaviour.gameObject.activeInHierarchy)
             {
                 behaviour.awoken = true;
+                behaviour.started = false;
                 Call(behaviour, "Awake");
             }
         }
