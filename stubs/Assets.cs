@@ -15,6 +15,11 @@ public static class Assets
         new GameObject(level + "Controller").AddComponent(typeof(Assets).Assembly.GetType(level + "Controller"));
         new GameObject("SceneTransition").AddComponent<SceneTransition>();
         new GameObject("MusicManager").AddComponent<MusicManager>();
+        if (level == "Main" || level == "Settings" || level == "Credits" || level == "Challenges" || level == "WorldMap")
+        {
+            // Under the bottom right corner, from where BottomRightButton slides it in.
+            GameObject.Find(level == "Main" ? "SettingsButton" : "BackButton").transform.position = new Vector3(536f, -358f, 0f);
+        }
         if (level == "WorldMap")
         {
             // Laid out in screen space like the buttons, over the part of the screen that the
