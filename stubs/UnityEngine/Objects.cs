@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -33,6 +34,14 @@ namespace UnityEngine
             }
             GameObject clone = new GameObject(prefab.name + "(Clone)");
             clone.transform.position = position;
+            foreach (Component component in prefab.components.Skip(1))
+            {
+                Component copy = (Component)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(component, null);
+                copy.gameObject = clone;
+                copy.destroyed = false;
+                clone.components.Add(copy);
+                Engine.Awake(copy as MonoBehaviour);
+            }
             return clone;
         }
     }
