@@ -406,6 +406,10 @@ public class Map : AnimatedBehaviour {
         if (this.state != State.Normal) {
             return;
         }
+        // The tap that selects the strike button ends on the button and keeps it selected.
+        if (TouchInWarryaButton(touchPoint)) {
+            return;
+        }
         this.firstTouchedMapPiece = null;
         this.lastHoveredMapPiece = null;
         // The selection check is skipped for a strike, which needs no selected player territory.
@@ -581,9 +585,9 @@ public class Map : AnimatedBehaviour {
     public void OnMapEnd(MapPiece sourceMapPiece) {
         sourceMapPiece.mapSegment.finalMapPiece = sourceMapPiece;
         if (this.state == State.Victory) {
-            // Random.Range with int arguments excludes the upper bound, so this always plays the
-            // first victory clip.
-            this.audioSource.PlayOneShot(this.mapVictoryAudioClips[Random.Range(0, 1)]);
+            // Random.Range with int arguments excludes the upper bound, so any victory clip can
+            // play.
+            this.audioSource.PlayOneShot(this.mapVictoryAudioClips[Random.Range(0, this.mapVictoryAudioClips.Length)]);
         } else {
             this.audioSource.PlayOneShot(this.mapDefeatAudioClip);
         }

@@ -20,6 +20,14 @@ public static class Assets
             // Under the bottom right corner, from where BottomRightButton slides it in.
             GameObject.Find(level == "Main" ? "SettingsButton" : "BackButton").transform.position = new Vector3(536f, -358f, 0f);
         }
+        if (level == "Map")
+        {
+            // The pause menu starts hidden; transparent buttons take no touches.
+            foreach (string button in new[] { "RestartButton", "QuitButton", "CloseButton" })
+            {
+                GameObject.Find("MenuPause").transform.FindChild(button).GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 0f);
+            }
+        }
         if (level == "WorldMap")
         {
             // Laid out in screen space like the buttons, over the part of the screen that the

@@ -258,7 +258,7 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        public Vector3[] positions = new Vector3[0];
+        public Vector3[] positions = new Vector3[2];
         public Color startColor = Color.white;
         public Color endColor = Color.white;
 
