@@ -13,7 +13,7 @@ public class CreditsController : AnimatedBehaviour {
 		Init();
 		
 		List<MapNodeMission> missions = DataManager.SharedInstance.missions;
-		MapNodeMission mission = missions[Random.Range(0, missions.Count-1)];
+		MapNodeMission mission = missions[Random.Range(0, missions.Count)];
 		MapLoader mapLoader = new MapLoader();
 		mapLoader.Init(gameObject, mission, true, null);
 		

@@ -8,8 +8,7 @@ public class MainController : AnimatedBehaviour
 		
 		// Play map with a random mission.
 		List<MapNodeMission> missions = DataManager.SharedInstance.missions;
-		// Range with int arguments excludes its maximum, so the last mission is never chosen.
-		MapNodeMission randomMission = missions[UnityEngine.Random.Range(0, missions.Count - 1)];
+		MapNodeMission randomMission = missions[UnityEngine.Random.Range(0, missions.Count)];
 		MapLoader mapLoader = new MapLoader();
 		// Loads the chosen mission as the menu background.
 		mapLoader.Init(gameObject, randomMission, true, null);

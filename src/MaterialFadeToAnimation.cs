@@ -21,4 +21,20 @@ public class MaterialFadeToAnimation : ObjectAnimation<Material>
         originalOpacity = obj.color.a;
     }
 
+    public override bool Update()
+    {
+        if (obj == null)
+        {
+            return false;
+        }
+
+        elapsedTime += Time.deltaTime;
+
+        Color color = obj.color;
+        // Only alpha is tweened, as in FadeToAnimation. Lerp clamps t, so the overshooting frame
+        // lands on targetOpacity.
+        obj.color = new Color(color.r, color.g, color.b, Mathf.Lerp(originalOpacity, targetOpacity, elapsedTime/duration));
+
+        return elapsedTime <= duration;
+    }
 }

@@ -173,10 +173,12 @@ public class WorldMap : AnimatedBehaviour {
     }
 
 	/// <summary>
-	/// Re-shows the scroll and refreshes every mission node with its data for the new difficulty.
+	/// Refills and re-shows the scroll and refreshes every mission node with its data for the new
+	/// difficulty.
 	/// </summary>
 	public void OnDifficultyChange () {
 		if (ShowingScroll()) {
+			scroll.ChangeMission((WorldMapNodeMission) selectedNode);
 			scroll.FadeIn();
 		}
 

@@ -184,8 +184,7 @@ public class WorldMapController : InputController {
 					break;
 				}
 
-				// Range(0,3) excludes 3, so BottomLeft is never chosen here.
-				flockStartDirection = ((WorldMapBirdFlock.Start)UnityEngine.Random.Range(0,3));
+				flockStartDirection = ((WorldMapBirdFlock.Start)UnityEngine.Random.Range(0,4));
                 birdFlock.Fly(flockStartDirection);
 
 				state = State.BirdFlock1;
@@ -209,9 +208,9 @@ public class WorldMapController : InputController {
                     break;
                 }
                 
-                // Range(0,1) always gives 0. The second flock goes from the top when the first
-                // came from the bottom, and from the bottom otherwise.
-                WorldMapBirdFlock.Start flockStart = (WorldMapBirdFlock.Start)UnityEngine.Random.Range(0,1);
+                // The second flock goes from the top when the first came from the bottom, and from
+                // the bottom otherwise.
+                WorldMapBirdFlock.Start flockStart = (WorldMapBirdFlock.Start)UnityEngine.Random.Range(0,2);
                 if ((int)flockStartDirection < 2) {
                     flockStart += 2;
                 }

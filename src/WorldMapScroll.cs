@@ -260,10 +260,14 @@ public class WorldMapScroll : Menu
                         bestTimeStarSprites.Add(starSprite.transform);
                     }
                 }
+                else
+                {
+                    uiFadeExclusions.Add(bestTimeLabel);
+                }
             }
             else
             {
-                // With no mission data, the best-time label is kept out of fades.
+                // With no result for this difficulty, the best-time label is kept out of fades.
                 uiFadeExclusions.Add(bestTimeLabel);
             }
         }

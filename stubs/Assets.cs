@@ -1,7 +1,9 @@
 // Stand-in for the game's editor art: the scenes, the prefab references and the animation clips.
-// Scenes hold their controller, SceneTransition and MusicManager (the rest of their layout is
-// blank, but for the world map's scroll); prefabs get the children and clip lists that the code
-// reads; clips play for a fixed time and then send their animation events.
+// Scenes hold their controller, SceneTransition and MusicManager; the rest of their layout is
+// blank, but for what the code relies on: the buttons that slide in from under the screen's
+// corners, the world map's scroll, and the pause and reset menus, which start hidden. Prefabs get
+// the children and clip lists that the code reads; clips play for a fixed time and then send their
+// animation events.
 using System.Linq;
 using UnityEngine;
 
@@ -33,6 +35,16 @@ public static class Assets
             // Laid out in screen space like the buttons, over the part of the screen that the
             // controller leaves to the scroll's buttons.
             GameObject.Find("Scroll").transform.position = new Vector3(434f, -130f, 0f);
+            // Under the bottom left corner, from where WorldMapDifficultyButton slides it in.
+            GameObject.Find("DifficultyButton").transform.position = new Vector3(32f, -358f, 0f);
+        }
+        if (level == "Settings")
+        {
+            // The reset dialog starts hidden; transparent buttons take no touches.
+            foreach (string button in new[] { "YesButton", "NoButton", "CloseButton" })
+            {
+                GameObject.Find("MenuReset").transform.FindChild(button).GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 0f);
+            }
         }
     }
 

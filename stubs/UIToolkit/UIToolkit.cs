@@ -60,7 +60,8 @@ public class UIText
         UITextInstance instance = new UITextInstance();
         instance.toolkit = toolkit;
         instance.text = text;
-        instance.position = new Vector3(xPos, yPos, depth);
+        // yPos counts down from the top of the screen; position has y negative downward, as the world.
+        instance.position = new Vector3(xPos, -yPos, depth);
         UITextInstance.all.Add(instance);
         return instance;
     }
