@@ -583,7 +583,10 @@ public class Map : AnimatedBehaviour {
     }
 
     public void OnMapEnd(MapPiece sourceMapPiece) {
-        sourceMapPiece.mapSegment.finalMapPiece = sourceMapPiece;
+        // A defeat-in-time challenge ends the map with no source piece.
+        if (sourceMapPiece != null) {
+            sourceMapPiece.mapSegment.finalMapPiece = sourceMapPiece;
+        }
         if (this.state == State.Victory) {
             // Random.Range with int arguments excludes the upper bound, so any victory clip can
             // play.

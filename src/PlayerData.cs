@@ -241,13 +241,7 @@ public class PlayerData
 		if (allChallengesCompleted)
 		{
 			// Report achievement.
-			Social.ReportProgress("FinishedChallenges", 100.0, delegate(bool success)
-			{
-				if (!success)
-				{
-					Debug.Log("Failed to report challenges achievement.");
-				}
-			});
+			ReportAchievement("FinishedChallenges");
 		}
 
 		Save();

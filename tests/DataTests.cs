@@ -39,8 +39,8 @@ public class DataTests
                     reached.UnionWith(reached.SelectMany(p => p.GetLinkedMapPieces()).ToList());
                 }
                 Assert.True(segment.mapPieces.All(reached.Contains), mission.mapId);
-                Assert.Contains(segment.mapPieces, p => p.faction.playerControlled);
-                Assert.Contains(segment.mapPieces, p => !p.faction.playerControlled && p.armies.Count > 0);
+                Assert.Contains(segment.mapPieces, p => p.faction.defaultPlayerControlled);
+                Assert.Contains(segment.mapPieces, p => !p.faction.defaultPlayerControlled && p.armies.Count > 0);
             }
         }
     }
