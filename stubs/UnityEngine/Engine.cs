@@ -363,13 +363,24 @@ namespace UnityEngine
 
     public static class Social
     {
-        public static ISocialPlatform Active { get; set; }
+        /// <summary>Until a platform is activated, the engine's local one, where no user is signed in.</summary>
+        public static ISocialPlatform Active { get; set; } = new LocalPlatform();
         public static ILocalUser localUser { get { return Active.localUser; } }
 
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback) { Active.ReportProgress(achievementID, progress, callback); }
         public static void ReportScore(long score, string board, Action<bool> callback) { Active.ReportScore(score, board, callback); }
         public static void ShowAchievementsUI() { Active.ShowAchievementsUI(); }
         public static void ShowLeaderboardUI() { Active.ShowLeaderboardUI(); }
+
+        private class LocalPlatform : ISocialPlatform, ILocalUser
+        {
+            public ILocalUser localUser { get { return this; } }
+            public void Authenticate(Action<bool> callback) { callback(false); }
+            public void ReportProgress(string achievementID, double progress, Action<bool> callback) { callback(false); }
+            public void ReportScore(long score, string board, Action<bool> callback) { callback(false); }
+            public void ShowAchievementsUI() { }
+            public void ShowLeaderboardUI() { }
+        }
     }
 }
 
