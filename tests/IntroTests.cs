@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -6,8 +7,9 @@ public class IntroTests
     [Fact]
     public void TheIntroOpensTheMainMenuWhosePlayButtonTakesANewPlayerToTheFirstCutscene()
     {
-        Play.Start("Intro");
+        string save = Play.Start("Intro");
         Assert.True(Play.Until(() => Application.loadedLevelName == "Main", 15));
+        Assert.True(File.Exists(save + "/PlayerData.gd"));
         Play.Wait(5);
 
         Play.Tap(284, -216);
