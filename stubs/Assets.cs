@@ -24,11 +24,7 @@ public static class Assets
         }
         if (level == "Map")
         {
-            // The pause menu starts hidden; transparent buttons take no touches.
-            foreach (string button in new[] { "RestartButton", "QuitButton", "CloseButton" })
-            {
-                GameObject.Find("MenuPause").transform.FindChild(button).GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 0f);
-            }
+            HideMenu("MenuPause", "RestartButton", "QuitButton", "CloseButton");
         }
         if (level == "WorldMap")
         {
@@ -40,11 +36,16 @@ public static class Assets
         }
         if (level == "Settings")
         {
-            // The reset dialog starts hidden; transparent buttons take no touches.
-            foreach (string button in new[] { "YesButton", "NoButton", "CloseButton" })
-            {
-                GameObject.Find("MenuReset").transform.FindChild(button).GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 0f);
-            }
+            HideMenu("MenuReset", "YesButton", "NoButton", "CloseButton");
+        }
+    }
+
+    /// <summary>A menu that starts hidden: its buttons are transparent, so they take no touches.</summary>
+    private static void HideMenu(string menu, params string[] buttons)
+    {
+        foreach (string button in buttons)
+        {
+            GameObject.Find(menu).transform.FindChild(button).GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 0f);
         }
     }
 

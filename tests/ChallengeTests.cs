@@ -22,15 +22,10 @@ public class ChallengeTests
         return DataManager.SharedInstance.challenges.Single(c => c.challengeId == id);
     }
 
-    private static bool Shows(string text)
-    {
-        return UITextInstance.all.Any(t => t.visible && t.text == text);
-    }
-
     private static void AssertFailed(Challenge challenge)
     {
         Assert.True(Play.Until(() => Engine.Components<MenuDefeat>().Any(), 60));
-        Assert.True(Play.Until(() => Shows(challenge.FailureMessage), 1));
+        Assert.True(Play.Until(() => Play.Shows(challenge.FailureMessage), 1));
         Assert.False(PlayerData.SharedInstance.CompletedChallenge(challenge.challengeId));
     }
 
@@ -40,11 +35,11 @@ public class ChallengeTests
         Play.Start("Challenges");
         PlayerData.SharedInstance.challengesData[0].completed = true;
         Play.Wait(5);
-        Assert.True(Shows(Get("ch2").Title));
+        Assert.True(Play.Shows(Get("ch2").Title));
 
         Play.Tap(127 + 45 * 3, -73);
         Play.Wait(1);
-        Assert.True(Shows(Get("ch3").Title));
+        Assert.True(Play.Shows(Get("ch3").Title));
         Play.Tap(284, -263);
         Assert.True(Play.Until(() => Application.loadedLevelName == "Map", 2));
         Assert.Equal("ch3", MapParameters.SharedInstance.challenge.challengeId);
@@ -74,7 +69,7 @@ public class ChallengeTests
         TroopChallenge challenge = new TroopChallenge();
         challenge.Init("ch3", DataManager.SharedInstance.GetMission("Map7"), Difficulty.Normal, 5);
         Map map = Start(challenge);
-        Assert.True(Shows("LOST: 0"));
+        Assert.True(Play.Shows("LOST: 0"));
         Play.Drag(180, -220, 390, -220);
         AssertFailed(challenge);
         Assert.True(map.mapStats.troopsLost > 5);
@@ -119,7 +114,7 @@ public class ChallengeTests
         Play.Start("Map", save);
         Engine.Frame();
         Assert.True(Play.Until(() => Engine.Components<MenuVictory>().Any(), 60));
-        Assert.True(Play.Until(() => Shows(challenge.SuccessMessage), 3));
+        Assert.True(Play.Until(() => Play.Shows(challenge.SuccessMessage), 3));
         Assert.Equal(100.0, PlayGamesPlatform.Instance.achievements["ach_finished_challenges"]);
 
         PlayerData.SharedInstance = null;

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>Drives the game as the host does: a fresh save, level loads, frames and touches.</summary>
@@ -32,6 +33,12 @@ public static class Play
             Engine.Frame();
         }
         return condition();
+    }
+
+    /// <summary>Whether a visible text says exactly this.</summary>
+    public static bool Shows(string text)
+    {
+        return UITextInstance.all.Any(t => t.visible && t.text == text);
     }
 
     public static void Tap(float x, float y)

@@ -6,8 +6,6 @@ using Xunit;
 /// <summary>The screens around the battle, played through level loads, taps and frames.</summary>
 public class ScreenTests
 {
-    private static bool Shows(string text) { return UITextInstance.all.Any(t => t.visible && t.text == text); }
-
     private static Vector3 Find(string name) { return Engine.SceneObjects.First(o => o.name == name).transform.position; }
 
     private static int NodeStars() { return Engine.SceneObjects.Count(o => o.name == "StarMini(Clone)" && o.transform.parent == null); }
@@ -114,11 +112,11 @@ public class ScreenTests
 
         TapWorld(map1);
         Play.Wait(0.5f);
-        Assert.True(new[] { "Boiler Border", "00:12", "00:24", "00:36", "Best Time: 01:23.250" }.All(Shows));
+        Assert.True(new[] { "Boiler Border", "00:12", "00:24", "00:36", "Best Time: 01:23.250" }.All(Play.Shows));
         Assert.Equal(0.4f, effect.color.a, 3);
         Play.Tap(554, -130);
         Play.Wait(0.5f);
-        Assert.False(Shows("Boiler Border"));
+        Assert.False(Play.Shows("Boiler Border"));
         Assert.Equal(0f, effect.color.a, 3);
 
         TapWorld(map1);
@@ -150,10 +148,10 @@ public class ScreenTests
         Play.Wait(0.5f);
         TapWorld(Engine.Components<WorldMapNodeMission>().First(n => n.mission.mapId == "Map1").transform.position);
         Play.Wait(0.5f);
-        Assert.True(Shows("00:12") && Shows("Best Time: 01:23.250"));
+        Assert.True(Play.Shows("00:12") && Play.Shows("Best Time: 01:23.250"));
         Play.Tap(Find("DifficultyHard").x, Find("DifficultyHard").y);
         Play.Wait(0.5f);
-        Assert.True(Shows("00:20") && !Shows("Best Time: 01:23.250"));
+        Assert.True(Play.Shows("00:20") && !Play.Shows("Best Time: 01:23.250"));
         Assert.Equal(0, NodeStars());
     }
 
@@ -176,10 +174,10 @@ public class ScreenTests
         }
 
         Play.Start("Cutscene2");
-        TapUntil(() => Shows("Swipe to spin\nthe wheel."));
+        TapUntil(() => Play.Shows("Swipe to spin\nthe wheel."));
         Play.Drag(300, -60, 300, -250);
         Cutscene2SpinningWheel wheel = Engine.Components<Cutscene2SpinningWheel>().Single();
-        Assert.True(Play.Until(() => wheel.speed == 0 && Shows(wheel.GetSelectedDescription()), 10));
+        Assert.True(Play.Until(() => wheel.speed == 0 && Play.Shows(wheel.GetSelectedDescription()), 10));
         TapUntil(() => Application.loadedLevelName == "WorldMap");
         Assert.Equal("WorldMap", Application.loadedLevelName);
     }

@@ -7,13 +7,12 @@ using UnityEngine;
 
 public class UIToolkit : MonoBehaviour
 {
-    /// <summary>The toolkit that texts made without one belong to: the first that is still alive.</summary>
+    /// <summary>The toolkit that texts made without one belong to: the scene's first.</summary>
     internal static UIToolkit Default
     {
         get
         {
-            UIToolkit toolkit = UITextInstance.all.Select(t => t.toolkit).FirstOrDefault(t => t != null);
-            return toolkit != null ? toolkit : GameObject.Find("UIToolkit").GetComponent<UIToolkit>();
+            return Engine.Components<UIToolkit>().FirstOrDefault() ?? GameObject.Find("UIToolkit").GetComponent<UIToolkit>();
         }
     }
 }
@@ -62,6 +61,7 @@ public class UIText
         instance.text = text;
         // yPos counts down from the top of the screen; position has y negative downward, as the world.
         instance.position = new Vector3(xPos, -yPos, depth);
+        UITextInstance.all.RemoveAll(t => t.toolkit == null);
         UITextInstance.all.Add(instance);
         return instance;
     }
@@ -69,7 +69,7 @@ public class UIText
 
 public class UITextInstance : UIObject
 {
-    /// <summary>Every text made and not destroyed; those whose toolkit is gone are no longer shown.</summary>
+    /// <summary>Every text made and not destroyed; those whose toolkit is gone are no longer shown, and are dropped when the next text is made.</summary>
     public static readonly List<UITextInstance> all = new List<UITextInstance>();
 
     internal UIToolkit toolkit;

@@ -55,7 +55,6 @@ namespace UnityEngine
         public static void Frame()
         {
             Time.deltaTime = FrameTime * Time.timeScale;
-            Time.time += Time.deltaTime;
             Input.touches = nextTouches;
             nextTouches = new Touch[0];
 
@@ -66,9 +65,9 @@ namespace UnityEngine
                 b.started = true;
                 Call(b, "Start");
             }
-            foreach (MonoBehaviour b in behaviours.Where(b => Runs(b) && b.started).ToList())
+            foreach (MonoBehaviour b in behaviours)
             {
-                if (Runs(b))
+                if (b.started && Runs(b))
                 {
                     Call(b, "Update");
                 }
@@ -137,7 +136,6 @@ namespace UnityEngine
             if (behaviour != null && !behaviour.awoken && !behaviour.gameObject.isPrefab && behaviour.gameObject.activeInHierarchy)
             {
                 behaviour.awoken = true;
-                behaviour.started = false;
                 Call(behaviour, "Awake");
             }
         }
@@ -207,7 +205,6 @@ namespace UnityEngine
     {
         public static float deltaTime = Engine.FrameTime;
         public static float timeScale = 1f;
-        public static float time;
     }
 
     public enum TouchPhase
@@ -223,9 +220,8 @@ namespace UnityEngine
     {
         public Vector2 position;
         public TouchPhase phase;
-        public int fingerId;
 
-        public Touch(Vector2 position, TouchPhase phase) { this.position = position; this.phase = phase; fingerId = 0; }
+        public Touch(Vector2 position, TouchPhase phase) { this.position = position; this.phase = phase; }
     }
 
     public static class Input
@@ -300,21 +296,22 @@ namespace UnityEngine
         public static Object Load(string path)
         {
             string basePath = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", path);
+            string fileName = System.IO.Path.GetFileName(path);
             foreach (string extension in textExtensions)
             {
                 if (File.Exists(basePath + extension))
                 {
-                    return new TextAsset { name = System.IO.Path.GetFileName(path), text = File.ReadAllText(basePath + extension) };
+                    return new TextAsset { name = fileName, text = File.ReadAllText(basePath + extension) };
                 }
             }
             foreach (string extension in audioExtensions)
             {
                 if (File.Exists(basePath + extension))
                 {
-                    return new AudioClip { name = System.IO.Path.GetFileName(path) };
+                    return new AudioClip { name = fileName };
                 }
             }
-            return new GameObject(System.IO.Path.GetFileName(path), true);
+            return new GameObject(fileName, true);
         }
     }
 

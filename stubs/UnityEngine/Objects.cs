@@ -38,7 +38,6 @@ namespace UnityEngine
             {
                 Component copy = (Component)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(component, null);
                 copy.gameObject = clone;
-                copy.destroyed = false;
                 clone.components.Add(copy);
                 Engine.Awake(copy as MonoBehaviour);
             }
@@ -52,7 +51,6 @@ namespace UnityEngine
         internal bool activeSelf = true;
         internal bool isPrefab;
         internal bool keepOnLoad;
-        internal int blankChildren;
         public int layer;
 
         public GameObject(string name) : this(name, false) { }
@@ -137,6 +135,7 @@ namespace UnityEngine
         private Vector3 worldPosition;
         private float angle;
         private Transform parentTransform;
+        private int blankChildren;
         private readonly List<Transform> children = new List<Transform>();
         public Vector3 localScale = Vector3.one;
 
@@ -216,8 +215,6 @@ namespace UnityEngine
         }
 
         public Transform FindChild(string name) { return Find(name); }
-
-        private int blankChildren { get { return gameObject.blankChildren; } set { gameObject.blankChildren = value; } }
     }
 
     public class Behaviour : Component
