@@ -101,7 +101,8 @@ public class MapStartCountdown : AnimatedBehaviour
 								countdownLabel.hidden = true;
 								if (challengeTitleLabel != null)
 								{
-									Run(new SequenceAnimation (
+									// The map runs the title's fade, as this object is gone by then.
+									map.Run(new SequenceAnimation (
 										new UIFadeToAnimation(challengeTitleLabel, 0.2f, 0),
 										new BlockAnimation(delegate
 										                   {

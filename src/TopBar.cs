@@ -74,7 +74,7 @@ public class TopBar : AnimatedBehaviour
                 else
                 {
                     string minutes = Mathf.Floor(timeElapsed / 60).ToString("00");
-                    string seconds = (timeElapsed % 60).ToString("00");
+                    string seconds = Mathf.Floor(timeElapsed % 60).ToString("00");
                     Vector2 position = timeText.position;
                     timeText.text = minutes + ":" + seconds;
                     timeText.position = position;

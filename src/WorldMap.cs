@@ -130,6 +130,8 @@ public class WorldMap : AnimatedBehaviour {
 				return;
 			}
 
+			// The mission is taken now, as a tap during the fade may deselect the node.
+			MapNodeMission mission = ((WorldMapNodeMission)selectedNode).mission;
 			SceneTransition.sharedInstance.FadeIn(delegate {
 				
 				MusicManager.SharedInstance.Stop();
@@ -138,7 +140,7 @@ public class WorldMap : AnimatedBehaviour {
                 // The short delay lets the sound start before the Map scene loads.
                 Run(new SequenceAnimation(new DelayAnimation(0.5f), new BlockAnimation(delegate {
                     MapParameters.SharedInstance.challenge = null;
-                    MapParameters.SharedInstance.mission = ((WorldMapNodeMission)selectedNode).mission;
+                    MapParameters.SharedInstance.mission = mission;
                     Application.LoadLevel("Map");
                 })));
             });

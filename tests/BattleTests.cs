@@ -89,7 +89,9 @@ public class BattleTests
     public void TheSpecialStrikeHitsTheEnemyArmiesOfTheTappedTerritory()
     {
         Map map = Start("Map13");
-        Play.Wait(21);
+        Assert.True(Play.Until(() => map.topBar.timeElapsed >= 20.5f, 21));
+        Assert.True(Play.Shows("00:20"));
+        Play.Wait(0.5f);
         int before = map.mapStats.enemiesKilled;
         Play.Tap(171, -6);
         Play.Tap(290, -220);

@@ -57,6 +57,8 @@ public class ChallengeTests
     public void TheFactionChallengeMakesItsFactionThePlayersSide()
     {
         Map map = Start(Get("ch2"));
+        Play.Wait(0.5f);
+        Assert.False(Play.Shows(Get("ch2").Title));
         Assert.True(DataManager.SharedInstance.factions["Talbot"].playerControlled);
         Assert.False(DataManager.SharedInstance.factions["Grave"].playerControlled);
         Play.Drag(390, -220, 500, -130);

@@ -122,6 +122,8 @@ public class ScreenTests
         TapWorld(map1);
         Play.Wait(0.5f);
         Play.Tap(514, -130);
+        Play.Wait(0.3f);
+        Play.Tap(100, -300);
         Assert.True(Play.Until(() => Application.loadedLevelName == "Map", 3));
         Assert.Equal("Map1", MapParameters.SharedInstance.mission.mapId);
     }
