@@ -29,7 +29,8 @@ while ((line = Console.ReadLine()) != null)
         break;
     case "drag":
         Touch(numbers[0], numbers[1], TouchPhase.Began);
-        for (int i = 1; i <= 10; i++)
+        // The last step is the lift, made while the finger still moves, as a fling is.
+        for (int i = 1; i < 10; i++)
         {
             Touch(numbers[0] + (numbers[2] - numbers[0]) * i / 10, numbers[1] + (numbers[3] - numbers[1]) * i / 10, TouchPhase.Moved);
         }
@@ -55,9 +56,11 @@ while ((line = Console.ReadLine()) != null)
 }
 
 // A touch at a point of the 568 x 320 design screen, turned into pixels of the current screen
-// as Globals.ConvertInputToScreen reads them back, for one frame.
+// as Globals.ConvertInputToScreen reads them back, for one frame that takes its real 1/60 s, as
+// the world map measures a fling against the clock.
 static void Touch(float x, float y, TouchPhase phase)
 {
+    System.Threading.Thread.Sleep(TimeSpan.FromSeconds(Engine.FrameTime));
     float difference = Globals.WIDTH - Globals.HEIGHT * UnityEngine.Screen.width / UnityEngine.Screen.height;
     float designX = (x - difference / 2) / (1 - difference / Globals.WIDTH);
     Engine.SetTouches(new Touch(new Vector2(designX * UnityEngine.Screen.width / Globals.WIDTH, UnityEngine.Screen.height + y * UnityEngine.Screen.height / Globals.HEIGHT), phase));

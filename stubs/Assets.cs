@@ -1,9 +1,9 @@
 // Stand-in for the game's editor art: the scenes, the prefab references and the animation clips.
 // Scenes hold their controller, SceneTransition and MusicManager; the rest of their layout is
 // blank, but for what the code relies on: the buttons that slide in from under the screen's
-// corners, the world map's scroll, and the pause and reset menus, which start hidden. Prefabs get
-// the children and clip lists that the code reads; clips play for a fixed time and then send their
-// animation events.
+// corners, the world map's scroll, whose buttons start hidden as the pause and reset menus' do,
+// and the world map's clouds and ship. Prefabs get the children and clip lists that the code reads;
+// clips play for a fixed time and then send their animation events.
 using System.Linq;
 using UnityEngine;
 
@@ -31,8 +31,17 @@ public static class Assets
             // Laid out in screen space like the buttons, over the part of the screen that the
             // controller leaves to the scroll's buttons.
             GameObject.Find("Scroll").transform.position = new Vector3(434f, -130f, 0f);
+            HideMenu("Scroll", "LeaderboardsButton", "PlayButton", "CloseButton");
             // Under the bottom left corner, from where WorldMapDifficultyButton slides it in.
             GameObject.Find("DifficultyButton").transform.position = new Vector3(32f, -358f, 0f);
+            // What the editor placed on the map and nothing creates in code: a cloud and a ship.
+            WorldMapClouds clouds = new GameObject("WorldMapClouds").AddComponent<WorldMapClouds>();
+            clouds.typeIndex = 1;
+            clouds.position = new Vector2(700f, -300f);
+            clouds.movementX = 120;
+            WorldMapShip ship = new GameObject("WorldMapShip").AddComponent<WorldMapShip>();
+            ship.typeIndex = 1;
+            ship.path = new[] { new Vector2(1400f, -1000f), new Vector2(1600f, -1080f), new Vector2(1900f, -1050f) };
         }
         if (level == "Settings")
         {

@@ -50,7 +50,7 @@ public static class Play
     public static void Drag(float x1, float y1, float x2, float y2)
     {
         Touch(x1, y1, TouchPhase.Began);
-        for (int i = 1; i <= 10; i++)
+        for (int i = 1; i < 10; i++)
         {
             Touch(x1 + (x2 - x1) * i / 10, y1 + (y2 - y1) * i / 10, TouchPhase.Moved);
         }

@@ -285,7 +285,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Reads Resources/ in the build output: text files, audio files, else blank prefabs.</summary>
+    /// <summary>Reads Resources/ in the build output: text files, audio files, else blank sprite prefabs.</summary>
     public static class Resources
     {
         private static readonly string[] textExtensions = { ".xml", ".txt" };
@@ -311,7 +311,9 @@ namespace UnityEngine
                     return new AudioClip { name = fileName };
                 }
             }
-            return new GameObject(fileName, true);
+            GameObject prefab = new GameObject(fileName, true);
+            prefab.AddComponent<SpriteRenderer>();
+            return prefab;
         }
     }
 
