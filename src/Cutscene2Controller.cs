@@ -257,10 +257,11 @@ public class Cutscene2Controller : InputController
       break;
       case 4:
         if (timeElapsed > 2.5f) {
-          // Cuts off any walk or talk still running from states 2–3 and snaps the knight to the
-          // walk's end point.
+          // Cuts off any walk or talk still running from states 2–3, stops the knight as the walk's
+          // end does and snaps it to the walk's end point.
           chlamydeiKnight.StopTalking();
           StopAnimations(chlamydeiKnight.transform);
+          chlamydeiKnight.Stop(true, false);
           chlamydeiKnight.transform.position = (Vector2)(new Vector2(229, -250));
           Run(new UIFadeToAnimation(text3, 0.5f, 0f));
           state++;
@@ -324,8 +325,9 @@ public class Cutscene2Controller : InputController
         if (timeElapsed > 5f) {
           chlamydeiKnight.StopTalking();
           // The result sequence may still be running if the player tapped, so it is stopped before
-          // the label fades out.
+          // the label fades out, and the wheel fades out in case the sequence had not done so yet.
           StopAnimations(chlamydeiDialogueLabel);
+          spinningWheel.FadeTo(0f);
           Run(new UIFadeToAnimation(chlamydeiDialogueLabel, 0.2f, 0f));
           chlamydeiKnight.transform.localScale = new Vector3(4, 4, 4);
           StopAnimations(chlamydeiKnight.transform);

@@ -502,7 +502,7 @@ public class Cutscene4Controller : InputController
 		case 24:
 			if (timeElapsed > 3.0f)
 			{
-				stiffisKnight.SetAnimationState (Knight.AnimationState.Standing);
+				stiffisKnight.SetAnimationState (Knight.AnimationState.Dead);
 				// Warrya is moved off-screen-left here, with the camera away, so case 26 can walk
 				// her out with Nettard.
 				warryaKnight.transform.position = new Vector2 (-190, -172);

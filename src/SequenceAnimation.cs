@@ -34,7 +34,9 @@ public class SequenceAnimation : ObjectAnimation<object>
     public override void Start()
     {
         // Only the first child starts here. Each later child starts when the one before it
-        // finishes.
+        // finishes. A restarted sequence plays again from its first child.
+        index = 0;
+        runs = 0;
         if(animations.Length > 0)
         {
             animations[0].Start();
