@@ -84,9 +84,9 @@ public class Arrow : MonoBehaviour {
 				timeSinceFlight += Time.deltaTime;
 				transform.position = new Vector2(archer.transform.position.x + vo.x*timeSinceFlight, archer.transform.position.y + 0.5f*g*timeSinceFlight*timeSinceFlight + vo.y*timeSinceFlight);
 
-				// Turns the arrow about a quarter turn across the flight so it points down as it
-				// lands.
-				transform.Rotate(new Vector3(0, 0, ((transform.localScale.x>0)?Mathf.PI:-Mathf.PI)/2*timeSinceFlight/duration));
+				// Turns the arrow a quarter turn across the flight, this frame's share of it, so it
+				// points down as it lands.
+				transform.Rotate(new Vector3(0, 0, ((transform.localScale.x>0)?90:-90)*Time.deltaTime/duration));
 
 				// A hit is registered within 10 units of the rally point; the 7-unit aim offset
 				// keeps the landing within that range.

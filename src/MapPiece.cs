@@ -401,6 +401,8 @@ public class MapPiece : MonoBehaviour
 		if (aliveArmies.Count == 1)
 		{
 			Army attackingArmy = aliveArmies[0];
+			// Whether the piece was the player's before the winner takes it.
+			bool wasPlayerPiece = faction.playerControlled;
 			if (attackingArmy.faction != faction)
 			{
 				SetFaction(attackingArmy.faction);
@@ -418,7 +420,7 @@ public class MapPiece : MonoBehaviour
 				{
 					attackingArmy.Play(attackingArmy.victoryEnemyAudioClips[UnityEngine.Random.Range(0, 3)]);
 
-					if (dyingArmy.faction.playerControlled && faction.playerControlled && mapSegment.map.challenge != null && mapSegment.map.challenge is FlagChallenge)
+					if (dyingArmy.faction.playerControlled && wasPlayerPiece && mapSegment.map.challenge != null && mapSegment.map.challenge is FlagChallenge)
 					{
 						FlagChallenge flagChallenge = (FlagChallenge)mapSegment.map.challenge;
 						flagChallenge.OnFlagLost(this);

@@ -167,7 +167,7 @@ public class MapPieceArmyDisplay
 							new TranslateByAnimation(knight.transform, 0.2f, new Vector2(6, 0)),
 							new BlockAnimation(delegate
 					                   {
-							knight.FightRight();
+							knight.FightLeft();
 						})
 						)
 					);

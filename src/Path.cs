@@ -50,7 +50,7 @@ public class Path : MonoBehaviour
     {
         // Only RGB is taken from the argument; the current fade alpha is kept.
         this.color = new Color(color.r, color.g, color.b, this.color.a);
-        lineRenderer.SetColors(color, color);
+        lineRenderer.SetColors(this.color, this.color);
     }
 
     public void Show()
@@ -94,12 +94,11 @@ public class Path : MonoBehaviour
         switch (state)
         {
             case State.FadingIn:
-                // The fade-in lasts 0.1 s; Lerp clamps, so alpha settles exactly on 0.51, which
-                // the equality test below relies on.
+                // The fade-in lasts 0.1 s; Lerp clamps, so alpha settles on 0.51 once it is over.
                 color = new Color(color.r, color.g, color.b, Mathf.Lerp(originalOpacity, 0.51f, elapsedTime/0.1f));
                 // In show-and-hide mode the route holds at full opacity for 0.5 s, then fades out
                 // over 0.2 s.
-                if (showAndHide && color.a == 0.51f)
+                if (showAndHide && elapsedTime >= 0.1f)
                 {
                     state = State.Waiting;
                     elapsedTime = 0;

@@ -133,6 +133,7 @@ public class PathFinder
                     step1 = openSteps[index]; 
                     if (currentStep.gScore + moveCost < step1.gScore) 
                     { 
+                        step1.parent = currentStep;
                         step1.gScore = currentStep.gScore + moveCost; 
                         openSteps.RemoveAt(index); 
                         InsertInOpenSteps(step1); 

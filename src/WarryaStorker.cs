@@ -66,6 +66,10 @@ public class WarryaStorker : MonoBehaviour {
 				new FadeToAnimation(knight.transform, 0.2f, 1),
 				new BlockAnimation(delegate() {
 					knight.Attack(false, delegate() {
+						// A strike whose knight a later call has replaced no longer owns the queue.
+						if (knight.gameObject != knightObject) {
+							return;
+						}
 						// Rechecked at hit time because the army may have moved or changed state
 						// during the fade-in and attack animation.
 						if (army.state == Army.State.Normal && mapPiece.armies.Contains(army)) {

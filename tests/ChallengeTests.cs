@@ -51,6 +51,13 @@ public class ChallengeTests
         Start(Get("ch1"));
         Play.Drag(200, -150, 80, -230);
         AssertFailed(Get("ch1"));
+
+        // Lost in a fight: the computer's stronger neighbour attacks a weakened flag.
+        Map map = Start(Get("ch1"));
+        MapPiece flag = map.mapSegments[0].mapPieces.Single(p => p.index == 1 && p.type == "Knight");
+        flag.armies[0].counter.value = 1;
+        Assert.True(Play.Until(() => !flag.faction.playerControlled, 20));
+        Assert.Equal(Map.State.Defeat, map.state);
     }
 
     [Fact]

@@ -48,5 +48,30 @@ public class PathFinderTests
         Assert.Equal(new[] { far, goal }, route.ConvertAll(p => p.endMapPiece));
 
         Assert.Empty(finder.FindPathFrom(start, alone));
+
+        // The road straight to the bend winds far round, so the way on through the ford is
+        // shorter, though the search reaches the bend first by the winding road.
+        MapPiece bend = Piece(5, player, 200, 0);
+        MapPiece ford = Piece(6, player, 100, 50);
+        MapPiece end = Piece(7, player, 300, 0);
+        Path winding = new GameObject("Path").AddComponent<Path>();
+        winding.Init(start, bend, new List<Vector2> { start.rallyPoint.rallyPointPosition, new Vector2(100, 300), bend.rallyPoint.rallyPointPosition });
+        start.paths.Add(winding);
+        Join(start, ford);
+        Join(ford, bend);
+        Join(bend, end);
+        route = finder.FindPathFrom(start, end);
+        Assert.Equal(new[] { ford, bend, end }, route.ConvertAll(p => p.endMapPiece));
+    }
+
+    [Fact]
+    public void AHiddenRouteTakesItsColourButStaysHidden()
+    {
+        Faction player = new Faction();
+        player.Init("Grave", "Grave", Color.white, true);
+        Path path = new GameObject("Path").AddComponent<Path>();
+        path.Init(Piece(0, player, 0, 0), Piece(1, player, 100, 0), new List<Vector2> { new Vector2(0, 0), new Vector2(100, 0) });
+        path.SetColor(new Color(20f / 255f, 20f / 255f, 200f / 255f));
+        Assert.Equal(0f, path.GetComponent<LineRenderer>().startColor.a);
     }
 }
