@@ -264,8 +264,8 @@ public class WorldMapController : InputController {
                 }
 
 				// The camera moves toward the new node at 250 units per second until it is within
-				// 2.5 units. Clamping can keep it from ever getting that close.
-				Vector2 difference = (Vector2) (worldMap.latestNode.transform.position - Camera.main.transform.position);
+				// 2.5 units of where the map's clamp lets it show the node.
+				Vector2 difference = worldMap.ClampPositionToMap(worldMap.latestNode.transform.position) - (Vector2) Camera.main.transform.position;
 				if (difference.magnitude < 2.5f) {
 					worldMap.latestNode.Show();
                     worldMap.ShowHelpHand();

@@ -79,6 +79,8 @@ public class WorldMapScroll : Menu
     private void CreateScrollEffect(WorldMapNodeMission worldMapMission)
     {
         GameObject scrollEffect = GameObject.Find("ScrollEffect");
+        // The previous mission's mesh is released before it is replaced.
+        Destroy(scrollEffect.GetComponent<MeshFilter>().mesh);
         // Example: a node 30 units right of and level with the camera gives (314, -175, 10).
         Vector3 textPosition = new Vector3(worldMapMission.transform.position.x - Camera.main.transform.position.x + 284.0f,
                                            worldMapMission.transform.position.y - Camera.main.transform.position.y - 160.0f - 15.0f,

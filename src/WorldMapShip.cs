@@ -91,8 +91,8 @@ public class WorldMapShip : MonoBehaviour
             Vector2 position = path[pointIndex];
             Vector2 direction = destination - position;
             // Heading is from the last waypoint to the next, not from the ship, at a constant 10
-            // units per second.
-            direction = direction.normalized * 10.0f * Time.deltaTime;
+            // units per second; a long frame stops on the waypoint instead of passing it.
+            direction = direction.normalized * Mathf.Min(10.0f * Time.deltaTime, (destination - (Vector2)shipTransform.position).magnitude);
             shipTransform.position = (Vector2)shipTransform.position + direction;
 
             // flip sprite
