@@ -35,8 +35,7 @@ public class IOSDataImporter
 			Hashtable data = (Hashtable)table[key];
 			if (key.StartsWith("Map") || key.StartsWith("Tutorial"))
 			{
-				// If no mission matches, missionIndex ends equal to Count, and the store below
-				// goes out of range.
+				// If no mission matches, missionIndex ends equal to Count, and the key is ignored.
 				int missionIndex = 0;
 				for (; missionIndex < DataManager.SharedInstance.missions.Count; missionIndex++)
 				{
@@ -46,6 +45,7 @@ public class IOSDataImporter
 						break;
 					}
 				}
+				if (missionIndex == DataManager.SharedInstance.missions.Count) { continue; }
 				MissionData missionData = new MissionData();
 				missionData.Init();
 				foreach (Difficulty difficulty in Enum.GetValues(typeof(Difficulty)))

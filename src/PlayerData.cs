@@ -13,7 +13,8 @@ public class PlayerData
 	private static PlayerData sharedInstance = null;
 	
 	/// <summary>
-	/// On first access, loads PlayerData.gd if it exists. Otherwise it builds and saves fresh data.
+	/// On first access, loads PlayerData.gd if it exists. Otherwise, or when the file cannot be
+	/// read, it builds and saves fresh data.
 	/// </summary>
 	public static PlayerData SharedInstance
 	{
@@ -26,9 +27,19 @@ public class PlayerData
 					BinaryFormatter bf = new BinaryFormatter();
 					bf.Binder = new PlayerDataBinder();
 					FileStream file = File.Open(Application.persistentDataPath + "/PlayerData.gd", FileMode.Open);
-					// The file is not closed if Deserialize throws.
-					sharedInstance = (PlayerData)bf.Deserialize(file);
-					file.Close();
+					try
+					{
+						sharedInstance = (PlayerData)bf.Deserialize(file);
+					}
+					catch (SerializationException)
+					{
+						// A corrupt save, or one holding a type the binder refuses, gives way to fresh
+						// data below.
+					}
+					finally
+					{
+						file.Close();
+					}
 				}
 
 				if (sharedInstance == null)

@@ -5,7 +5,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Runtime.InteropServices;
-using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using Xunit;
@@ -51,8 +50,11 @@ public class SaveFileTests
         {
             new BinaryFormatter().Serialize(file, new List<string> { "x" });
         }
-        Assert.Throws<SerializationException>(() => PlayerData.SharedInstance);
-        File.Delete(dir + "/PlayerData.gd");
+        Assert.Equal(1f, PlayerData.SharedInstance.musicVolume);
+        using (FileStream file = File.OpenRead(dir + "/PlayerData.gd"))
+        {
+            Assert.IsType<PlayerData>(new BinaryFormatter().Deserialize(file));
+        }
     }
 
     [Fact]

@@ -183,4 +183,63 @@ public class ScreenTests
         TapUntil(() => Application.loadedLevelName == "WorldMap");
         Assert.Equal("WorldMap", Application.loadedLevelName);
     }
+
+    [Fact]
+    public void SkippingThroughTheCutscenesLeavesTheirActorsAsTheirStepsSay()
+    {
+        Play.Start("Cutscene2");
+        AnimationKnight chlamydei = GameObject.Find("ChlamydeiLambasterKnight").GetComponent<AnimationKnight>();
+        // Five taps run the steps up to the one that cuts the knight's walk short.
+        for (int i = 0; i < 5; i++)
+        {
+            Play.Tap(284, -160);
+        }
+        Play.Wait(0.1f);
+        Assert.Equal(Knight.AnimationState.Standing, chlamydei.GetAnimationState());
+
+        TapUntil(() => Play.Shows("Swipe to spin\nthe wheel."));
+        Play.Drag(300, -60, 300, -250);
+        Cutscene2SpinningWheel wheel = Engine.Components<Cutscene2SpinningWheel>().Single();
+        Assert.True(Play.Until(() => wheel.speed == 0, 10));
+        Play.Tap(284, -160);
+        Play.Wait(1);
+        Assert.DoesNotContain(Engine.VisibleSprites(), o => o.name == "SpinningWheel" || o.name == "Overlay");
+
+        Play.Start("Cutscene4");
+        AnimationKnight stiffis = GameObject.Find("StiffisBatarangheonKnight").GetComponent<AnimationKnight>();
+        TapUntil(() => Play.Shows("GRRRRRRR..."));
+        Assert.True(Play.Until(() => Play.Shows("Let's go home.\nYour mother is waiting."), 15));
+        Assert.Equal(Knight.AnimationState.Dead, stiffis.GetAnimationState());
+    }
+
+    [Fact]
+    public void ANewMissionByTheMapsEdgeIsScrolledToAndShown()
+    {
+        MapNodeMission tutorial = DataManager.SharedInstance.missions[0];
+        Vector2 position = tutorial.position;
+        tutorial.position = new Vector2(150f, -220f);
+        try
+        {
+            Play.Start("WorldMap");
+            WorldMapParameters.SharedInstance.zoomIn = false;
+            Engine.Frame();
+            WorldMapNode node = Engine.Components<WorldMapNodeMission>().Single(n => n.mission == tutorial);
+            Assert.True(Play.Until(() => node.GetComponent<SpriteRenderer>().color.a > 0f, 5));
+        }
+        finally { tutorial.position = position; }
+    }
+
+    [Fact]
+    public void TheShipDocksAtItsWaypointsThroughLongFrames()
+    {
+        Play.Start("WorldMap");
+        Engine.Frame();
+        WorldMapShip ship = Engine.Components<WorldMapShip>().Single();
+        Transform sprite = ship.transform.FindChild("WorldMapShip1(Clone)");
+        // The ship waits two seconds of the clock at its first port.
+        System.Threading.Thread.Sleep(2100);
+        // Frames of 0.2 s, over which the ship sails 2 units.
+        Time.timeScale = 12f;
+        Assert.True(Play.Until(() => sprite.position == (Vector3)ship.path[1], 60));
+    }
 }
