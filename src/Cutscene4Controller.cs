@@ -69,23 +69,23 @@ public class Cutscene4Controller : InputController
 		text1 = font.addTextInstance ("At the Dead Hand's Keep\nin King's Touchdown...", 124, 150);
 		text1.color = new Color (1.0f, 1.0f, 1.0f, 0.0f);
 		text1.autoRefreshPositionOnScaling = false;
-		text1.alignMode = UITextAlignMode.TEXT_ALIGN_CENTER;
+		text1.alignMode = UITextAlignMode.Center;
 		
 		UIText font2 = new UIText ("CutsceneBig", "CutsceneBig.png");
 		text2 = font2.addTextInstance ("THE END", 104, 120);
 		text2.color = new Color (1.0f, 1.0f, 1.0f, 0.0f);
 		text2.autoRefreshPositionOnScaling = false;
-		text2.alignMode = UITextAlignMode.TEXT_ALIGN_CENTER;
+		text2.alignMode = UITextAlignMode.Center;
 		
 		text3 = font.addTextInstance ("2014 Lantern Hollow Studio", 174, 190);
 		text3.color = new Color (1.0f, 1.0f, 1.0f, 0.0f);
 		text3.autoRefreshPositionOnScaling = false;
-		text3.alignMode = UITextAlignMode.TEXT_ALIGN_CENTER;
+		text3.alignMode = UITextAlignMode.Center;
 		
 		text4 = font.addTextInstance ("Want more? Try the challenges\nor finish the campaign\nin a higher difficulty!", 79, 130);
 		text4.color = new Color (1.0f, 1.0f, 1.0f, 0.0f);
 		text4.autoRefreshPositionOnScaling = false;
-		text4.alignMode = UITextAlignMode.TEXT_ALIGN_CENTER;
+		text4.alignMode = UITextAlignMode.Center;
 		
 		dialogueLabels = new List<UITextInstance> ();
 		
@@ -127,7 +127,7 @@ public class Cutscene4Controller : InputController
 		// world's.
 		UITextInstance label = font.addTextInstance (text, knight.transform.position.x + offset.x, -knight.transform.position.y - 55.0f - 14.0f * text.Split (new char [] {'\n'}).Length - offset.y);
 		label.autoRefreshPositionOnScaling = false;
-		label.alignMode = UITextAlignMode.TEXT_ALIGN_CENTER;
+		label.alignMode = UITextAlignMode.Center;
 		
 		// Labels are only ever added, never removed, so HideDialogueLabels fades every label shown
 		// so far, including ones already hidden.

@@ -50,10 +50,10 @@ public class Help : AnimatedBehaviour
 		
 		UIText helpText = new UIText("Main22", "Main22.png");
 		this.helpText1 = helpText.addTextInstance("Drag troops to a friendly flag\nto reinforce it", 60, 40);
-		this.helpText1.alignMode = UITextAlignMode.Middle;
+		this.helpText1.alignMode = UITextAlignMode.Center;
 		this.helpText1.color = new Color(1f, 1f, 1f, 0);
 		this.helpText2 = helpText.addTextInstance("Drag troops to an enemy flag\nto attack it", 60, 40);
-		this.helpText2.alignMode = UITextAlignMode.Middle;
+		this.helpText2.alignMode = UITextAlignMode.Center;
 		this.helpText2.color = new Color(1f, 1f, 1f, 0);
 		
 		display = true;

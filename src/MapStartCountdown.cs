@@ -27,7 +27,7 @@ public class MapStartCountdown : AnimatedBehaviour
 		Camera topCamera = GameObject.Find("TopUICamera").GetComponent<Camera>();
 		countdownLabel = uiTextCountDown.addTextInstance("3", topCamera.transform.position.x - 22, -topCamera.transform.position.y - 50);
 		countdownLabel.color = new Color(1, 1, 1, 0);
-		countdownLabel.alignMode = UITextAlignMode.TextAlignModeCenter;
+		countdownLabel.alignMode = UITextAlignMode.Center;
 		countdownLabel.autoRefreshPositionOnScaling = false; // prevent from moving when scaling
 
 		if (map.challenge != null)
@@ -35,7 +35,7 @@ public class MapStartCountdown : AnimatedBehaviour
 			UIText uiTextMain22 = new UIText(uiToolKit, "Main22", "Main22.png");
 			challengeTitleLabel = uiTextMain22.addTextInstance(map.challenge.Title, Camera.main.transform.position.x, Camera.main.transform.position.y - 60);
 			challengeTitleLabel.color = new Color(1, 1, 1, 0);
-			challengeTitleLabel.alignMode = UITextAlignMode.TextAlignModeCenter;
+			challengeTitleLabel.alignMode = UITextAlignMode.Center;
 			challengeTitleLabel.autoRefreshPositionOnScaling = false; // prevent from moving when scaling
 		}
 

@@ -21,9 +21,6 @@ public enum UITextAlignMode
 {
     Left,
     Center,
-    Middle,
-    TextAlignModeCenter,
-    TEXT_ALIGN_CENTER,
 }
 
 public class UIObject
