@@ -70,10 +70,10 @@ public class AnimationKnight : Knight {
 			}
 		}
 		else {
-			Vector2 vector2 = path[pointIndex];
-			Vector2 diff2d2 = controlPoint - vector2;
-			diff2d2 = diff2d2.normalized * 1.8f;
-			transform.position = new Vector2(transform.position.x, transform.position.y) + diff2d2;
+			Vector2 previousPoint = path[pointIndex];
+			Vector2 step = controlPoint - previousPoint;
+			step = step.normalized * 1.8f;
+			transform.position = new Vector2(transform.position.x, transform.position.y) + step;
 			SetFlipHorizontal(transform.position.x < controlPoint.x, false);
 		}
 	}

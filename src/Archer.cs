@@ -39,8 +39,8 @@ public class Archer : MapObject {
 		foreach (MapPiece mapPiece in mapSegment.mapPieces) {
 			float distance = Vector2.Distance(mapPiece.rallyPoint.rallyPointPosition, position);
 			if (distance < 90) {
-				GameObject a = (GameObject)Instantiate(Resources.Load("Arrow"), Vector3.zero, Quaternion.identity);
-				Arrow arrow = a.GetComponent<Arrow>();
+				GameObject arrowObject = (GameObject)Instantiate(Resources.Load("Arrow"), Vector3.zero, Quaternion.identity);
+				Arrow arrow = arrowObject.GetComponent<Arrow>();
 				arrow.Init(this, faction, mapPiece);
 				// Arrows aimed at targets to the right fly mirrored.
 				if (mapPiece.rallyPoint.rallyPointPosition.x > position.x) {

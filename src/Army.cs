@@ -35,8 +35,8 @@ public class Army : MonoBehaviour {
 	public void Init(Faction faction, Vector2 position, int size) {
 		this.faction = faction;
 
-		GameObject a = (GameObject)Instantiate(Resources.Load("Trail"), Vector3.zero, Quaternion.identity);
-		trail = a.GetComponent<Trail>();
+		GameObject trailObject = (GameObject)Instantiate(Resources.Load("Trail"), Vector3.zero, Quaternion.identity);
+		trail = trailObject.GetComponent<Trail>();
 		trail.Init("KnightTrail", 0.08f, new Vector2(0, -4), 0.5f);
 
 		knight.Init(faction.factionId, position, position.x < Camera.main.transform.position.x);
@@ -80,9 +80,9 @@ public class Army : MonoBehaviour {
 			// For a final fight the knight walks to a point offset by 320 units per map segment
 			// past the second, then snaps onto the rally point; a single-segment map uses no
 			// offset.
-			float n = mapPiece.mapSegment.map.mapSegments.Count == 1 ? 0 : (mapPiece.mapSegment.map.mapSegments.IndexOf(mapPiece.mapSegment)-1)*320;
+			float offset = mapPiece.mapSegment.map.mapSegments.Count == 1 ? 0 : (mapPiece.mapSegment.map.mapSegments.IndexOf(mapPiece.mapSegment)-1)*320;
 			knight.Run(new SequenceAnimation(knight.transform, new GenericAnimation[] {
-				new TranslateToAnimation(knight.transform, 1, new Vector2(mapPiece.rallyPoint.rallyPointPosition.x, mapPiece.rallyPoint.rallyPointPosition.y + n - 2)),
+				new TranslateToAnimation(knight.transform, 1, new Vector2(mapPiece.rallyPoint.rallyPointPosition.x, mapPiece.rallyPoint.rallyPointPosition.y + offset - 2)),
 				new BlockAnimation(delegate() {
 					// Once the walk ends the knight leaves its walking layer and is drawn in the
 					// Knights sorting layer, and the hidden counter is shown again.
@@ -130,17 +130,17 @@ public class Army : MonoBehaviour {
 
 					// The army stops when paths run out, when the end piece is busy or held by
 					// another faction's armies, or when an enemy army sits on the next path.
-					bool s = pathIndex == paths.Count;
-					if (!s) {
+					bool stop = pathIndex == paths.Count;
+					if (!stop) {
 						nextPath = paths[pathIndex];
 
-						s = currentPath.endMapPiece.state != MapPiece.State.Normal || (currentPath.endMapPiece.faction != faction && currentPath.endMapPiece.armies.Count > 0);
-						if (!s) {
-							s = currentPath.endMapPiece.mapSegment.HasEnemyArmyOnPath(nextPath, this);
+						stop = currentPath.endMapPiece.state != MapPiece.State.Normal || (currentPath.endMapPiece.faction != faction && currentPath.endMapPiece.armies.Count > 0);
+						if (!stop) {
+							stop = currentPath.endMapPiece.mapSegment.HasEnemyArmyOnPath(nextPath, this);
 						}
 					}
 
-					if (s) {
+					if (stop) {
 						Stop(currentPath.endMapPiece, false);
 						state = State.Normal;
 						// Arrival is reported only after the army is stopped, so the piece sees it

@@ -20,8 +20,8 @@ public class Arrow : MonoBehaviour {
 	Transform sprite;
 	State state;
 
-	Vector2 p;
-	Vector2 vo;
+	Vector2 target;
+	Vector2 initialVelocity;
 
 	float timeSinceShot;
 	float timeSinceFlight;
@@ -68,10 +68,10 @@ public class Arrow : MonoBehaviour {
 				// animation.
 				if (timeSinceShot >= 0.9f) {
 					sprite.GetComponent<SpriteRenderer>().color = Color.white;
-					p = new Vector2(mapPiece.rallyPoint.rallyPointPosition.x+7, mapPiece.rallyPoint.rallyPointPosition.y+7);
-					// Initial velocity is chosen so the parabola under g reaches p at t =
+					target = new Vector2(mapPiece.rallyPoint.rallyPointPosition.x+7, mapPiece.rallyPoint.rallyPointPosition.y+7);
+					// Initial velocity is chosen so the parabola under g reaches target at t =
 					// duration; vy = (dy - g*t²/2)/t.
-					vo = new Vector2((p.x-archer.transform.position.x)/duration, (p.y-0.5f*g*duration*duration-archer.transform.position.y)/duration);
+					initialVelocity = new Vector2((target.x-archer.transform.position.x)/duration, (target.y-0.5f*g*duration*duration-archer.transform.position.y)/duration);
 					timeSinceFlight = 0f;
 					timeSinceShot = 0f;
 					audioSource.Play();
@@ -82,7 +82,7 @@ public class Arrow : MonoBehaviour {
 			}
 			case State.Flying: {
 				timeSinceFlight += Time.deltaTime;
-				transform.position = new Vector2(archer.transform.position.x + vo.x*timeSinceFlight, archer.transform.position.y + 0.5f*g*timeSinceFlight*timeSinceFlight + vo.y*timeSinceFlight);
+				transform.position = new Vector2(archer.transform.position.x + initialVelocity.x*timeSinceFlight, archer.transform.position.y + 0.5f*g*timeSinceFlight*timeSinceFlight + initialVelocity.y*timeSinceFlight);
 
 				// Turns the arrow a quarter turn across the flight, this frame's share of it, so it
 				// points down as it lands.

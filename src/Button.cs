@@ -56,11 +56,11 @@ public class Button : AnimatedBehaviour {
     
     // This function checks whether the given vector lies within the boundaries of our button bounds.
     private void CheckTouch(Vector2 touchPoint) {
-        SpriteRenderer r = GetComponent<SpriteRenderer>();
-        if (r != null) {
+        SpriteRenderer spriteRenderer = GetComponent<SpriteRenderer>();
+        if (spriteRenderer != null) {
             // Fully transparent buttons ignore touches, which stops hidden menu buttons from
             // firing.
-            if (r.color.a == 0) {
+            if (spriteRenderer.color.a == 0) {
                 return;
             }
         }
@@ -94,10 +94,10 @@ public class Button : AnimatedBehaviour {
         // Only the first touch is read, and only when it lifts, so a press fires on release within
         // the bounds.
         if (Input.touchCount > 0) {
-            UnityEngine.Touch t = Input.GetTouch(0);
+            UnityEngine.Touch touch = Input.GetTouch(0);
 
-            if (t.phase == TouchPhase.Ended) {
-                CheckTouch(Globals.ConvertInputToScreen(t.position));
+            if (touch.phase == TouchPhase.Ended) {
+                CheckTouch(Globals.ConvertInputToScreen(touch.position));
             }
         }
     }

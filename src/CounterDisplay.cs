@@ -47,8 +47,8 @@ public class CounterDisplay : MonoBehaviour {
 	string GetLabelString(int value, int minValue, int maxValue) {
 		// Values above maxValue show with "+", e.g. 1200 with max 999 gives "999+"; values below
 		// minValue show as minValue.
-		int a = value > maxValue ? maxValue : (value < minValue ? minValue : value);
-		return value > maxValue ? (a + "+") : (string.Empty + a);
+		int shownValue = value > maxValue ? maxValue : (value < minValue ? minValue : value);
+		return value > maxValue ? (shownValue + "+") : (string.Empty + shownValue);
 	}
 
 	public void AdjustToBattle(bool onLeftSide, bool onBackground) {

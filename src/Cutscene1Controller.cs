@@ -41,23 +41,23 @@ public class Cutscene1Controller : InputController
 		
 		banner1 = GameObject.Find("Banner1").transform;
 		
-		UIText textMap = new UIText("CutsceneText", "CutsceneText.png");
-		text1 = textMap.addTextInstance("For centuries House Storker\nhas ruled the Up Lands\nwith justice and honor.", 89, 50);
+		UIText cutsceneText = new UIText("CutsceneText", "CutsceneText.png");
+		text1 = cutsceneText.addTextInstance("For centuries House Storker\nhas ruled the Up Lands\nwith justice and honor.", 89, 50);
 		// All four captions start fully transparent and are faded in later by their state.
 		text1.color = new Color(1, 1, 1, 0);
 		text1.autoRefreshPositionOnScaling = false;
 		text1.alignMode = UITextAlignMode.Center;
-		text2 = textMap.addTextInstance("But now, a disturbing rumor has\nreached the head of the house,\nLord Nettard Storker.", 65, 195);
+		text2 = cutsceneText.addTextInstance("But now, a disturbing rumor has\nreached the head of the house,\nLord Nettard Storker.", 65, 195);
 		text2.color = new Color(1, 1, 1, 0);
 		text2.autoRefreshPositionOnScaling = false;
 		text2.alignMode = UITextAlignMode.Center;
 		
 		banner2 = GameObject.Find("Banner2").transform;
-		text3 = textMap.addTextInstance("House Boiler, sworn to\nthe Storkers, have kept the\nforbidden practice of boiling\npeasants alive!", 89, 50);
+		text3 = cutsceneText.addTextInstance("House Boiler, sworn to\nthe Storkers, have kept the\nforbidden practice of boiling\npeasants alive!", 89, 50);
 		text3.color = new Color(1, 1, 1, 0);
 		text3.autoRefreshPositionOnScaling = false;
 		text3.alignMode = UITextAlignMode.Center;
-		text4 = textMap.addTextInstance("Lord Nettard Storker now prepares\nthe march to demand the truth\nfrom Lord Goose Boiler!", 45, 195);
+		text4 = cutsceneText.addTextInstance("Lord Nettard Storker now prepares\nthe march to demand the truth\nfrom Lord Goose Boiler!", 45, 195);
 		text4.color = new Color(1, 1, 1, 0);
 		text4.autoRefreshPositionOnScaling = false;
 		text4.alignMode = UITextAlignMode.Center;

@@ -154,22 +154,22 @@ public class Cutscene2Controller : InputController
       StopAnimations(helpHand.transform);
       helpHand.Hide();
       Run(new UIFadeToAnimation(helpText, 0.2f, 0f));
-      float speedVector;
+      float swipeDistance;
       // The dominant axis gives both the spin strength and the sign rule below.
       if (Mathf.Abs(dX) > Mathf.Abs(dY)) {
-        speedVector = dX;
+        swipeDistance = dX;
       } else {
-        speedVector = dY;
+        swipeDistance = dY;
       }
       // Duration is clamped to 0.5–5 s so a very quick flick cannot give a huge speed and a very
       // slow drag still spins. Example: a 240-unit swipe over 0.3 s uses 0.5 s, so 240 / 0.5 / 80
       // = 6 degrees per frame.
       float time = Mathf.Clamp((float)(DateTime.Now - spinStartDate).TotalSeconds, 0.5f, 5);
-      float speed = (speedVector / time / 80);
+      float speed = (swipeDistance / time / 80);
       // Direction depends on which side of the wheel centre the swipe ended, so dragging along the
       // rim turns the wheel the way the finger moved.
-      if ((speedVector == dX && spinEndPoint.y < spinningWheel.transform.position.y) ||
-          (speedVector == dY && spinEndPoint.x > spinningWheel.transform.position.x)) {
+      if ((swipeDistance == dX && spinEndPoint.y < spinningWheel.transform.position.y) ||
+          (swipeDistance == dY && spinEndPoint.x > spinningWheel.transform.position.x)) {
         speed = -speed;
       }
       spinningWheel.Spin(speed);

@@ -71,8 +71,8 @@ public class Cutscene4Controller : InputController
 		text1.autoRefreshPositionOnScaling = false;
 		text1.alignMode = UITextAlignMode.Center;
 		
-		UIText font2 = new UIText ("CutsceneBig", "CutsceneBig.png");
-		text2 = font2.addTextInstance ("THE END", 104, 120);
+		UIText bigFont = new UIText ("CutsceneBig", "CutsceneBig.png");
+		text2 = bigFont.addTextInstance ("THE END", 104, 120);
 		text2.color = new Color (1.0f, 1.0f, 1.0f, 0.0f);
 		text2.autoRefreshPositionOnScaling = false;
 		text2.alignMode = UITextAlignMode.Center;

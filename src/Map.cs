@@ -556,8 +556,8 @@ public class Map : AnimatedBehaviour {
 
         // if every segment is won, the map ends
         bool isVictory = true;
-        foreach (MapSegment mapSegment2 in this.mapSegments) {
-            if (!mapSegment2.victory) {
+        foreach (MapSegment segment in this.mapSegments) {
+            if (!segment.victory) {
                 isVictory = false;
                 break;
             }

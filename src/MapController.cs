@@ -114,8 +114,8 @@ public class MapController : InputController {
                     }
                 }
                 if (ended) {
-                    foreach (MapSegment ms in this.map.mapSegments) {
-                        foreach (MapObject mapObject in ms.mapObjects) {
+                    foreach (MapSegment mapSegment in this.map.mapSegments) {
+                        foreach (MapObject mapObject in mapSegment.mapObjects) {
                             // Objects still in normal state are told the map ended and delay the
                             // menus by at least one more frame; finished objects that cannot end
                             // the map hold it open.

@@ -54,9 +54,9 @@ public class MapEndAnimation : MapObject
 		}
 		while (indexes.Count > 0)
 		{
-			int a = UnityEngine.Random.Range(0, indexes.Count);
-			this.dialogueSoundEffectIndexes.Add(indexes[a]);
-			indexes.RemoveAt(a);
+			int randomIndex = UnityEngine.Random.Range(0, indexes.Count);
+			this.dialogueSoundEffectIndexes.Add(indexes[randomIndex]);
+			indexes.RemoveAt(randomIndex);
 		}
 		for (int i = 0; i < 9; i++)
 		{
@@ -189,11 +189,11 @@ public class MapEndAnimation : MapObject
 
 			if (done)
 			{
-				Transform transform = GameObject.Find("OverallColorLayer").transform;
+				Transform overallColorLayer = GameObject.Find("OverallColorLayer").transform;
 				// Starts the overlay dark red and fully transparent so the fade to 0.78 darkens
 				// the map behind the knights.
-				transform.GetComponent<SpriteRenderer>().color = new Color(0.2f, 0.0f, 0.0f, 0.0f);
-				this.Run(new FadeToAnimation(transform, 1.0f, 0.78f));
+				overallColorLayer.GetComponent<SpriteRenderer>().color = new Color(0.2f, 0.0f, 0.0f, 0.0f);
+				this.Run(new FadeToAnimation(overallColorLayer, 1.0f, 0.78f));
 				foreach (AnimationKnight knight in this.knights)
 				{
 					this.Run(new FadeToAnimation(knight.transform.FindChild("Shadow"), 0.5f, 0.0f));

@@ -24,7 +24,7 @@ public class MapLoader
 		//Open the XML document that defines the map properties
 		TextAsset mapMetadataXml = Resources.Load<TextAsset>(mission.mapId);
 		XDocument mapXml = XDocument.Parse(mapMetadataXml.text);
-		foreach (XElement element1 in mapXml.Root.Elements())
+		foreach (XElement segmentElement in mapXml.Root.Elements())
 		{
 			//Map segment
 			MapSegment mapSegment = new MapSegment();
@@ -38,19 +38,19 @@ public class MapLoader
 			}
 			
 			//Metadata
-			XElement metadataElement = element1.Element("Metadata");
+			XElement metadataElement = segmentElement.Element("Metadata");
 			if (metadataElement != null)
 			{
 				this.ReadMetadata(metadataElement, mapSegment, map);
 			}
 
 			//Map pieces
-			foreach (XElement element2 in element1.Elements("MapPiece"))
+			foreach (XElement mapPieceElement in segmentElement.Elements("MapPiece"))
 			{
 				// A missing Index defaults to 0, so several pieces without one share the same
 				// index for path lookups.
 				int index;
-				XElement indexElement = element2.Element("Index");
+				XElement indexElement = mapPieceElement.Element("Index");
 				if (indexElement != null)
 				{
 					index = Convert.ToInt32(indexElement.Value);
@@ -60,12 +60,12 @@ public class MapLoader
 					index = 0;
 				}
 
-				string factionId = element2.Element("Faction").Value;
+				string factionId = mapPieceElement.Element("Faction").Value;
 				Faction faction = dataManager.factions[factionId];
 
-				Vector2 rallyPoint = PointFromElement(element2.Element("RallyPoint"));
+				Vector2 rallyPoint = PointFromElement(mapPieceElement.Element("RallyPoint"));
 
-				XElement armySizeElement = element2.Element("ArmySize");
+				XElement armySizeElement = mapPieceElement.Element("ArmySize");
 				int armySize;
 				if (armySizeElement != null)
 				{
@@ -104,7 +104,7 @@ public class MapLoader
 					armySize = 0;
 				}
 
-				XElement typeElement = element2.Element("Type");
+				XElement typeElement = mapPieceElement.Element("Type");
 				string type;
 				if (typeElement != null)
 				{
@@ -146,19 +146,19 @@ public class MapLoader
 			}
 
 			//Paths
-			foreach (XElement element2 in element1.Elements("Path"))
+			foreach (XElement pathElement in segmentElement.Elements("Path"))
 			{
-				int startMapPieceIndex = Convert.ToInt32(element2.Element("StartMapPieceIndex").Value);
+				int startMapPieceIndex = Convert.ToInt32(pathElement.Element("StartMapPieceIndex").Value);
 				MapPiece startMapPiece = mapSegment.GetMapPiece(startMapPieceIndex);
-				int endMapPieceIndex = Convert.ToInt32(element2.Element("EndMapPieceIndex").Value);
+				int endMapPieceIndex = Convert.ToInt32(pathElement.Element("EndMapPieceIndex").Value);
 				MapPiece endMapPiece = mapSegment.GetMapPiece(endMapPieceIndex);
 				List<Vector2> pathPointList = new List<Vector2>();
-				XElement pointsElement = element2.Element("Points");
+				XElement pointsElement = pathElement.Element("Points");
 				if (pointsElement != null)
 				{
-					foreach (XElement element3 in pointsElement.Elements("Point"))
+					foreach (XElement pointElement in pointsElement.Elements("Point"))
 					{
-						Vector2 pathPoint = PointFromElement(element3);
+						Vector2 pathPoint = PointFromElement(pointElement);
 						pathPointList.Add(pathPoint);
 					}
 				}
@@ -183,21 +183,21 @@ public class MapLoader
 			}
 			
 			//Reinforcements
-			foreach (XElement element2 in element1.Elements("Reinforcements"))
+			foreach (XElement reinforcementsElement in segmentElement.Elements("Reinforcements"))
 			{
-				string factionId = element2.Element("FactionId").Value;
+				string factionId = reinforcementsElement.Element("FactionId").Value;
 				Faction faction = dataManager.factions[factionId];
 
-				XElement pathElement = element2.Element("Path");
+				XElement pathElement = reinforcementsElement.Element("Path");
 				int endMapPieceIndex = Convert.ToInt32(pathElement.Element("EndMapPieceIndex").Value);
 				MapPiece endMapPiece = mapSegment.GetMapPiece(endMapPieceIndex);
 				List<Vector2> pathPointList = new List<Vector2>();
 				XElement pointsElement = pathElement.Element("Points");
 				if (pointsElement != null)
 				{
-					foreach (XElement element3 in pointsElement.Elements("Point"))
+					foreach (XElement pointElement in pointsElement.Elements("Point"))
 					{
-						Vector2 pathPoint = PointFromElement(element3);
+						Vector2 pathPoint = PointFromElement(pointElement);
 						pathPointList.Add(pathPoint);
 					}
 				}
@@ -209,8 +209,8 @@ public class MapLoader
 				Path path = pathGameObject.GetComponent<Path>();
 				path.Init(null, endMapPiece, pathPointList);
 
-				int interval = Convert.ToInt32(element2.Element("Interval").Value);
-				int armySize = Convert.ToInt32(element2.Element("ArmySize").Value);
+				int interval = Convert.ToInt32(reinforcementsElement.Element("Interval").Value);
+				int armySize = Convert.ToInt32(reinforcementsElement.Element("ArmySize").Value);
 
 				GameObject reinforcementsGameObject = UnityEngine.Object.Instantiate(Resources.Load("Reinforcements"), Vector3.zero, Quaternion.identity) as GameObject;
 				Reinforcements reinforcements = reinforcementsGameObject.GetComponent<Reinforcements>();

@@ -47,7 +47,7 @@ public class MapPieceArmyDisplay
 			return;
 		}
 
-		List<Army> tempEnemyArmies = new List<Army>();
+		List<Army> enemyArmies = new List<Army>();
 		foreach (Army army in mapPiece.armies)
 		{
 			if (army.faction.playerControlled)
@@ -59,29 +59,29 @@ public class MapPieceArmyDisplay
 				// Insertion keeps enemies sorted strongest first; equal strengths keep arrival
 				// order.
 				int index = 0;
-				foreach (Army tempArmy in tempEnemyArmies)
+				foreach (Army enemyArmy in enemyArmies)
 				{
-					if (tempArmy.counter.value < army.counter.value)
+					if (enemyArmy.counter.value < army.counter.value)
 					{
 						break;
 					}
 					index++;
 				}
 				
-				if (index == tempEnemyArmies.Count)
+				if (index == enemyArmies.Count)
 				{
-					tempEnemyArmies.Add(army);
+					enemyArmies.Add(army);
 				}
 				else
 				{
-					tempEnemyArmies.Insert(index, army);
+					enemyArmies.Insert(index, army);
 				}
 			}
 		}
 
-		foreach (Army tempArmy in tempEnemyArmies)
+		foreach (Army enemyArmy in enemyArmies)
 		{
-			orderedArmies.Add(tempArmy);
+			orderedArmies.Add(enemyArmy);
 		}
 
 		for (int i = 0; i < orderedArmies.Count; i++)

@@ -116,8 +116,8 @@ public class Menu : AnimatedBehaviour {
     protected UITextInstance CreateLabel(Vector2 position, string fontName, string text, Color color, UITextAlignMode alignMode = UITextAlignMode.Left) {
     	// Expects a MenuUI object with a UIToolkit child in the scene, and a font texture named
     	// after the font.
-    	UIText t = new UIText(GameObject.Find("MenuUI").transform.FindChild("UIToolkit").GetComponent<UIToolkit>(), fontName, fontName + ".png");
-        UITextInstance instance = t.addTextInstance(text, position.x, position.y);
+    	UIText uiText = new UIText(GameObject.Find("MenuUI").transform.FindChild("UIToolkit").GetComponent<UIToolkit>(), fontName, fontName + ".png");
+        UITextInstance instance = uiText.addTextInstance(text, position.x, position.y);
         instance.color = color;
         instance.alignMode = alignMode;
         instance.autoRefreshPositionOnScaling = false;

@@ -33,14 +33,14 @@ public class MenuVictory : Menu
         {
             var spriteName = "WorldMapDifficulty" + 
                 PlayerData.SharedInstance.GetDifficulty(mapController.map).ToString();
-            var sprite4 = (GameObject)Instantiate(Resources.Load(spriteName),
+            var leftDifficultySprite = (GameObject)Instantiate(Resources.Load(spriteName),
                                       new Vector3(182, -140, 5), 
                                       Quaternion.identity);
-            sprite4.transform.parent = transform;
-            var sprite5 = (GameObject)Instantiate(Resources.Load(spriteName),
+            leftDifficultySprite.transform.parent = transform;
+            var rightDifficultySprite = (GameObject)Instantiate(Resources.Load(spriteName),
                                       new Vector3(389, -140, 5), 
                                       Quaternion.identity);
-            sprite5.transform.parent = transform;
+            rightDifficultySprite.transform.parent = transform;
         }
 
         CreateLabel(new Vector3(224, 136, 5), "Main14", "Time: " + 

@@ -110,33 +110,33 @@ public class PathFinder
                 break;
             }
 
-            List<MapPiece> mapPieces1 = currentStep.mapPiece.GetLinkedMapPieces();
-            foreach (MapPiece mapPiece in mapPieces1) 
+            List<MapPiece> linkedMapPieces = currentStep.mapPiece.GetLinkedMapPieces();
+            foreach (MapPiece mapPiece in linkedMapPieces) 
             { 
-                var step1 = new ShortestPathStep();
-                step1.Init(mapPiece);
+                var linkedStep = new ShortestPathStep();
+                linkedStep.Init(mapPiece);
                 // Contains and IndexOf rely on ShortestPathStep equality by map piece index, so a
                 // fresh step finds the stored one.
-                if (closedSteps.Contains(step1))
+                if (closedSteps.Contains(linkedStep))
                     continue;
-                float moveCost = CostToMoveFromStep(currentStep, step1); 
-                int index = openSteps.IndexOf(step1); 
+                float moveCost = CostToMoveFromStep(currentStep, linkedStep); 
+                int index = openSteps.IndexOf(linkedStep); 
                 if (index < 0) 
                 {
-                    step1.parent = currentStep; 
-                    step1.gScore = currentStep.gScore + moveCost; 
-                    step1.hScore = ComputeHScoreFromCoord(step1.mapPiece.rallyPoint.rallyPointPosition, endMapPiece.rallyPoint.rallyPointPosition); 
-                    InsertInOpenSteps(step1); 
+                    linkedStep.parent = currentStep; 
+                    linkedStep.gScore = currentStep.gScore + moveCost; 
+                    linkedStep.hScore = ComputeHScoreFromCoord(linkedStep.mapPiece.rallyPoint.rallyPointPosition, endMapPiece.rallyPoint.rallyPointPosition); 
+                    InsertInOpenSteps(linkedStep); 
                 } 
                 else 
                 { 
-                    step1 = openSteps[index]; 
-                    if (currentStep.gScore + moveCost < step1.gScore) 
+                    linkedStep = openSteps[index]; 
+                    if (currentStep.gScore + moveCost < linkedStep.gScore) 
                     { 
-                        step1.parent = currentStep;
-                        step1.gScore = currentStep.gScore + moveCost; 
+                        linkedStep.parent = currentStep;
+                        linkedStep.gScore = currentStep.gScore + moveCost; 
                         openSteps.RemoveAt(index); 
-                        InsertInOpenSteps(step1); 
+                        InsertInOpenSteps(linkedStep); 
                     } 
                 } 
             } 

@@ -66,8 +66,8 @@ public class Reinforcements : MapObject
                     modifiedArmySize += (int)(modifiedArmySize * 0.2f);
             }
 
-            var armyPrefab = (GameObject)Instantiate(Resources.Load(faction.factionId + "Army"), Vector3.zero, Quaternion.identity);
-            var army = armyPrefab.GetComponent<Army>();
+            var armyGameObject = (GameObject)Instantiate(Resources.Load(faction.factionId + "Army"), Vector3.zero, Quaternion.identity);
+            var army = armyGameObject.GetComponent<Army>();
             army.Init(faction, path.points[0], modifiedArmySize);
             mapSegment.movingArmies.Add(army);
 

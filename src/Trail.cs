@@ -24,11 +24,11 @@ public class Trail : AnimatedBehaviour {
     	
     	for (int i = 0; i < 7; i++) {
 			GameObject sprite = (GameObject)Instantiate(Resources.Load(spriteName), Vector3.zero, Quaternion.identity);
-			SpriteRenderer renderer = sprite.GetComponent<SpriteRenderer>();
-			renderer.color = new Color(1, 1, 1, 0);
+			SpriteRenderer spriteRenderer = sprite.GetComponent<SpriteRenderer>();
+			spriteRenderer.color = new Color(1, 1, 1, 0);
 			// Changes the shared texture, so every sprite using that texture gets bilinear
 			// filtering.
-			renderer.sprite.texture.filterMode = FilterMode.Bilinear;
+			spriteRenderer.sprite.texture.filterMode = FilterMode.Bilinear;
             sprite.SetActive(false);
             sprites[i] = sprite;
         }

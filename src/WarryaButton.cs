@@ -69,12 +69,12 @@ public class WarryaButton : AnimatedBehaviour
         StartCooldown();
     }
 
-    void Pulse(Transform transform)
+    void Pulse(Transform sprite)
     {
-        Run(new SequenceAnimation(transform, true, 
-                                  new FadeToAnimation(transform, 0.8f, 1),
+        Run(new SequenceAnimation(sprite, true, 
+                                  new FadeToAnimation(sprite, 0.8f, 1),
                                   new DelayAnimation(0.5f),
-                                  new FadeToAnimation(transform, 0.8f, 0)));
+                                  new FadeToAnimation(sprite, 0.8f, 0)));
     }
 
     public void StartCooldown()

@@ -103,9 +103,9 @@ public class WorldMapController : InputController {
         if (Vector2.Distance(startTouchPoint, touchPoint) > 30) {
 			if (!worldMap.ShowingScroll()) {
 				TimeSpan difference = (DateTime.Now - touchStartDate);
-				float timeElapsed = (float) difference.TotalSeconds;
+				float touchDuration = (float) difference.TotalSeconds;
 
-				scrollSpeed = ((previousTouchPoint - touchPoint) * 0.08f) / timeElapsed;
+				scrollSpeed = ((previousTouchPoint - touchPoint) * 0.08f) / touchDuration;
 			}
 		} else {
 

@@ -27,8 +27,8 @@ public class WorldMapDifficultyButton : Button {
         // Shifts the button by half the difference between the 568-wide design and the actual
         // screen width, so it stays anchored on wider or narrower screens.
         float width = 320 * Screen.width / Screen.height;
-		float dif = 568 - width;
-		transform.position = new Vector3(transform.position.x + dif/2, transform.position.y, transform.position.z);
+		float difference = 568 - width;
+		transform.position = new Vector3(transform.position.x + difference/2, transform.position.y, transform.position.z);
         
         buttonFinalSprite = transform.FindChild("ButtonFinal");
         buttonExpandedSprite = transform.FindChild("ButtonExpanded");
@@ -37,10 +37,10 @@ public class WorldMapDifficultyButton : Button {
 		difficultySprite = transform.FindChild("Difficulty" + difficulty + "Final");
 		difficultySprite.GetComponent<SpriteRenderer>().color = Color.white;
 
-        UIText diffifultyUIText = new UIText(GameObject.Find("TopUI").transform.FindChild("UIToolkit").GetComponent<UIToolkit>(), "Difficulty", "Difficulty.png");
+        UIText difficultyUIText = new UIText(GameObject.Find("TopUI").transform.FindChild("UIToolkit").GetComponent<UIToolkit>(), "Difficulty", "Difficulty.png");
         // The UI toolkit's Y axis points the opposite way from world Y, hence the negated
         // position.
-        difficultyLabel = diffifultyUIText.addTextInstance(GetDescription(difficulty), transform.position.x + 15, -transform.position.y - 17, 1);
+        difficultyLabel = difficultyUIText.addTextInstance(GetDescription(difficulty), transform.position.x + 15, -transform.position.y - 17, 1);
 		difficultyLabel.alignMode = UITextAlignMode.Left;
 		difficultyLabel.autoRefreshPositionOnScaling = false;
         
@@ -52,7 +52,7 @@ public class WorldMapDifficultyButton : Button {
             Transform icon = transform.FindChild("Difficulty" + (Difficulty) i);
 			icons.Add(icon);
 
-			UITextInstance uiText = diffifultyUIText.addTextInstance(GetDescription((Difficulty) i), transform.position.x + 15, -transform.position.y - 119 - (i * 28), 1);
+			UITextInstance uiText = difficultyUIText.addTextInstance(GetDescription((Difficulty) i), transform.position.x + 15, -transform.position.y - 119 - (i * 28), 1);
 			uiText.alignMode = UITextAlignMode.Left;
 			uiText.autoRefreshPositionOnScaling = false;
 			uiText.color = new Color(1, 1, 1, 0);
@@ -102,8 +102,8 @@ public class WorldMapDifficultyButton : Button {
         int index = -1;
         float minDistance = float.MaxValue;
         for (int i = 0; i < 3; i++) {
-            Transform t = icons[i];
-            float distance = Vector2.Distance(t.position, touchPoint);
+            Transform icon = icons[i];
+            float distance = Vector2.Distance(icon.position, touchPoint);
             // Only icons within 30 units can be picked; the closest one wins.
             if (distance < minDistance && distance < 30) {
                 minDistance = distance;

@@ -93,9 +93,9 @@ public class WorldMapLoader {
 					string[] components = timeString.Split(':');
 					// Each star time is "minutes:seconds" converted to seconds, e.g. "2:30" gives
 					// 150. A value without a colon throws IndexOutOfRangeException.
-					float start = (Convert.ToInt32(components[0]) * 60) + Convert.ToInt32(components[1]);
+					float starTime = (Convert.ToInt32(components[0]) * 60) + Convert.ToInt32(components[1]);
 
-					starTimes.Add(start);
+					starTimes.Add(starTime);
 				}
 
 

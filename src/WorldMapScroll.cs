@@ -173,9 +173,9 @@ public class WorldMapScroll : Menu
         // second at (319, 77).
         float textLabelX = 32.0f;
         float textLabelY = 95.0f;
-        string[] components = worldMapMission.mission.text.Split('\n');
+        string[] lines = worldMapMission.mission.text.Split('\n');
 
-        foreach (string text in components)
+        foreach (string text in lines)
         {
             UITextInstance textLabel = CreateLabel(new Vector2(284.0f + textLabelX, 160.0f - textLabelY), "Main12", text, new Color(0.0f, 0.0f, 0.0f, 0.0f), UITextAlignMode.Center);
             textLabels.Add(textLabel);

@@ -16,7 +16,7 @@ public class WorldMapShip : MonoBehaviour
 
     private bool returning;
 
-    private DateTime timeSinceAtPort;
+    private DateTime atPortDate;
     private bool atPort;
 
     private Trail trail;
@@ -37,7 +37,7 @@ public class WorldMapShip : MonoBehaviour
 
         // Starts docked, so the first departure waits 2 seconds.
         atPort = true;
-        timeSinceAtPort = DateTime.Now;
+        atPortDate = DateTime.Now;
     }
 
     private void Update()
@@ -46,7 +46,7 @@ public class WorldMapShip : MonoBehaviour
         if (atPort)
         {
             // The wait uses wall-clock DateTime, so Time.timeScale does not affect it.
-            if ((DateTime.Now - timeSinceAtPort).TotalSeconds < 2.0f)
+            if ((DateTime.Now - atPortDate).TotalSeconds < 2.0f)
             {
                 return;
             }
@@ -83,7 +83,7 @@ public class WorldMapShip : MonoBehaviour
                 returning = !returning;
 
                 atPort = true;
-                timeSinceAtPort = DateTime.Now;
+                atPortDate = DateTime.Now;
             }
         }
         else
