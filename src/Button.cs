@@ -74,8 +74,7 @@ public class Button : AnimatedBehaviour {
                 	pressed = true;
 
                     // Notify any delegate subscribed to this button that it has been touched.
-                    if (onTouch != null)
-                        onTouch(this);
+                    onTouch(this);
                 }
             }
         }

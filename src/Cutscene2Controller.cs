@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using System.Runtime.CompilerServices;
 
 /// <summary>
 /// Story interlude driven by a numbered state machine in Update: each state waits on timeElapsed,
@@ -47,7 +46,7 @@ public class Cutscene2Controller : InputController
     this.Init();
 
     chlamydeiKnight =  GameObject.Find("ChlamydeiLambasterKnight").GetComponent<AnimationKnight>();
-    chlamydeiKnight.Init("ChlamydeiLambaster", (Vector2)chlamydeiKnight.transform.position, true);
+    chlamydeiKnight.Init("ChlamydeiLambaster", chlamydeiKnight.transform.position, true);
     // Negative x scale mirrors the knight horizontally; state 8 flips it back to 4 before the
     // knight walks off to the left.
     chlamydeiKnight.transform.localScale = new Vector3(-4, 4, 4); 
@@ -262,7 +261,7 @@ public class Cutscene2Controller : InputController
           chlamydeiKnight.StopTalking();
           StopAnimations(chlamydeiKnight.transform);
           chlamydeiKnight.Stop(true, false);
-          chlamydeiKnight.transform.position = (Vector2)(new Vector2(229, -250));
+          chlamydeiKnight.transform.position = new Vector2(229, -250);
           Run(new UIFadeToAnimation(text3, 0.5f, 0f));
           state++;
           timeElapsed = 0;
@@ -271,7 +270,7 @@ public class Cutscene2Controller : InputController
       case 5:
         if (timeElapsed > 3.5f) {
           Run(new UIFadeToAnimation(helpText, 0.5f, 1f));
-          helpHand.transform.position = (Vector2)(new Vector2(294, -60));
+          helpHand.transform.position = new Vector2(294, -60);
           // The hand demo loops: it shows, slides down as a swipe, hides, waits 2 s and returns to
           // its start until a swipe stops it.
           Run(new SequenceAnimation(helpHand.transform, true,

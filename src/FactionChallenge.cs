@@ -9,8 +9,7 @@ public class FactionChallenge : Challenge {
 	public void Init(string challengeId, MapNodeMission mission, Difficulty difficulty, string factionId) {
 		Init(challengeId, mission, difficulty);
 
-		DataManager dataManager = DataManager.SharedInstance;
-		faction = dataManager.factions[factionId];
+		faction = DataManager.SharedInstance.factions[factionId];
 	}
 
 	public override string Type {

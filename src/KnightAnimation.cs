@@ -58,7 +58,7 @@ public class BraggatheonDeathAnimation : KnightAnimation
 		boar.transform.position = new Vector2(knightTransform.position.x - knightTransform.localScale.x*50f,
 											  knightTransform.position.y);
 		
-		boar.gameObject.GetComponent<Animator>().SetInteger("State", (int) 1);
+		boar.gameObject.GetComponent<Animator>().SetInteger("State", 1);
 		
 		// Braggatheon hammerer knight is attacking
 		knight.Run(new TranslateByAnimation(knightTransform, 0.2f, new Vector2(12 * knightTransform.localScale.x, 0.0f)));
@@ -98,7 +98,7 @@ public class BraggatheonDeathAnimation : KnightAnimation
 						new TranslateByAnimation(boar.transform, 0.2f, new Vector2(knightTransform.localScale.x * 20,0)),
 						new BlockAnimation(delegate()
 						{
-							boar.gameObject.GetComponent<Animator>().SetInteger("State", (int) 0);
+							boar.gameObject.GetComponent<Animator>().SetInteger("State", 0);
 						})
 					));
 	})),

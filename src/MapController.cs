@@ -121,9 +121,7 @@ public class MapController : InputController {
                             // the map hold it open.
                             if (mapObject.state == MapObject.State.Normal) {
                                 mapObject.MapEnded();
-                                if (ended) {
-                                    ended = false;
-                                }
+                                ended = false;
                             } else if (!mapObject.canEndMap) {
                                 ended = false;
                                 break;

@@ -200,7 +200,6 @@ public class MapEndAnimation : MapObject
 					knight.ZoomIn();
 				}
 				this.animationState = AnimationState.KnightsZoomingIn;
-				break;
 			}
 			break;
 		}
@@ -257,7 +256,6 @@ public class MapEndAnimation : MapObject
 			{
 				this.animationState = AnimationState.Ended;
 				this.canEndMap = true;
-				break;
 			}
 			break;
 		}

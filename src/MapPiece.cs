@@ -142,10 +142,7 @@ public class MapPiece : MonoBehaviour
 		}
 
 		Path nextPath = pathsToEndMapPiece[0];
-		if (mapSegment.HasEnemyArmyOnPath(nextPath, army))
-		{
-		}
-		else
+		if (!mapSegment.HasEnemyArmyOnPath(nextPath, army))
 		{
 			armies.Remove(army);
 			mapSegment.movingArmies.Add(army);
@@ -565,7 +562,7 @@ public class MapPiece : MonoBehaviour
 				if (army.state != Army.State.Normal || army.counter.value <= 0 || totalArmyStrength <= 0) continue;
 
 				// damage = total strength / army strength * total strength / 500, rounded, plus a random value between -1 and 1
-				int damage = (int)((float)totalArmyStrength / (float)army.counter.value * (float)totalArmyStrength / 500 + 0.5f) + UnityEngine.Random.Range(0, 3) - 1;
+				int damage = (int)((float)totalArmyStrength / army.counter.value * totalArmyStrength / 500 + 0.5f) + UnityEngine.Random.Range(0, 3) - 1;
 				if (damage > 0)
 				{
 					if (!HitArmy(army, damage, HitSource.Army))
@@ -596,10 +593,7 @@ public class MapPiece : MonoBehaviour
 				{
 					army.OnRemove();
 					armies.RemoveAt(i);
-					if (!foundDead)
-					{
-						foundDead = true;
-					}
+					foundDead = true;
 					i--;
 				}
 				else if (!foundDying && army.state == Army.State.Dying)

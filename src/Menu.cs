@@ -64,7 +64,7 @@ public class Menu : AnimatedBehaviour {
             new BlockAnimation(delegate() {
             	// Time pauses only after the fade-in finishes, assuming the fade animations run
             	// independently of timeScale.
-            	if (pauseTime == true)
+            	if (pauseTime)
                 	Time.timeScale = 0;
             })
         }));
@@ -72,14 +72,14 @@ public class Menu : AnimatedBehaviour {
     
     public virtual void FadeOut() {
         // Blocks repeated fade-outs, e.g. two buttons firing, so time is not restored twice.
-        if (fadingOut == true) {
+        if (fadingOut) {
             return;
         }
         
         fadingOut = true;
         
     	// Time resumes at the start of the fade-out so the fade itself runs at normal speed.
-    	if (pauseTime == true)
+    	if (pauseTime)
         	Time.timeScale = 1;
         
         if (fadeOutColorLayer) Run(new FadeToAnimation(GameObject.Find("OverallColorLayer").transform, 0.2f, 0));

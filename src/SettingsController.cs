@@ -156,9 +156,9 @@ public class SettingsController : AnimatedBehaviour {
         bool on = PlayerData.SharedInstance.effectsVolume == 0;
         
         Transform topButtons = GameObject.Find("TopButtons").transform;
-        topButtons.FindChild("FxOff").GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, (on == true) ? 0 : 1);
+        topButtons.FindChild("FxOff").GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, on ? 0 : 1);
         
-        PlayerData.SharedInstance.SetEffectsVolume((on == true) ? 1 : 0);
+        PlayerData.SharedInstance.SetEffectsVolume(on ? 1 : 0);
     }
     
     private void TapMusic() {
@@ -169,12 +169,12 @@ public class SettingsController : AnimatedBehaviour {
         bool on = PlayerData.SharedInstance.musicVolume == 0;
         
         Transform topButtons = GameObject.Find("TopButtons").transform;
-        topButtons.FindChild("MusicOff").GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, (on == true) ? 0 : 1);
+        topButtons.FindChild("MusicOff").GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, on ? 0 : 1);
 
         // Volume is saved before Play, because Play reads it and does nothing while it is zero.
-        PlayerData.SharedInstance.SetMusicVolume((on == true) ? 1 : 0);
+        PlayerData.SharedInstance.SetMusicVolume(on ? 1 : 0);
         
-        if (on == true)
+        if (on)
         	MusicManager.SharedInstance.Play();
         else
         	MusicManager.SharedInstance.Stop();

@@ -65,7 +65,7 @@ public class WarryaButton : AnimatedBehaviour
     public void Run()
     {
         // The background is moved onto the TopUI layer once play starts.
-        transform.gameObject.transform.FindChild("ButtonBackground").gameObject.layer = LayerMask.NameToLayer("TopUI");
+        transform.FindChild("ButtonBackground").gameObject.layer = LayerMask.NameToLayer("TopUI");
         StartCooldown();
     }
 

@@ -226,10 +226,6 @@ public class WorldMapController : InputController {
                     break;
                 }
 
-                Vector2 lastPosition = worldMap.latestVisibleNode.transform.position;
-                // Recreating the vector keeps only the first two components.
-                lastPosition = new Vector2(lastPosition.x, lastPosition.y);
-
                 // Half height 160 is the normal zoom. The region view at 320 shows twice as much.
                 Camera.main.orthographicSize = 160;
 				Camera.main.transform.position = worldMap.ClampPositionToMap(worldMap.latestVisibleNode.transform.position);

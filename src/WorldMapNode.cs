@@ -24,8 +24,8 @@ public abstract class WorldMapNode : AnimatedBehaviour
         base.Init();
         this.node = node;
 
-        // The cast to Vector2 drops z, so every node is placed at z = 0.
-        transform.position = (Vector2)node.position;
+        // node.position is a Vector2, so every node is placed at z = 0.
+        transform.position = node.position;
 
         selectedSprite = transform.FindChild("SelectedSprite");
         selectedSprite.GetComponent<SpriteRenderer>().color = new Color(1.0f, 1.0f, 1.0f, 0.0f);

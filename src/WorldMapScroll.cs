@@ -189,7 +189,7 @@ public class WorldMapScroll : Menu
         for (int i = 0; i < starLabels.Count; i++)
         {
             float time = PlayerData.SharedInstance.GetTimeForCurrentDifficulty(null, worldMapMission.mission.starTimes[i]);
-            TimeSpan timeSpan = new TimeSpan().Add(TimeSpan.FromMilliseconds(time * 1000.0f));
+            TimeSpan timeSpan = TimeSpan.FromMilliseconds(time * 1000.0f);
             // Minutes is the minutes part only, so 3725 seconds shows as "02:05".
             string timeString = timeSpan.Minutes.ToString("00") + ":" + timeSpan.Seconds.ToString("00");
             starLabels[i].text = timeString;
@@ -206,7 +206,7 @@ public class WorldMapScroll : Menu
         if (worldMapMission.mission.mapId == "Tutorial1")
         {
             timesLabel.text = string.Empty;
-            bestTimeLabel.text = string.Empty;;
+            bestTimeLabel.text = string.Empty;
 
             foreach (UITextInstance starLabel in starLabels)
             {
@@ -242,7 +242,7 @@ public class WorldMapScroll : Menu
                     }
                     else
                     {
-                        TimeSpan timeSpan = new TimeSpan().Add(TimeSpan.FromMilliseconds(difficultyData.bestTime * 1000.0f));
+                        TimeSpan timeSpan = TimeSpan.FromMilliseconds(difficultyData.bestTime * 1000.0f);
                         // Example: 83.25 seconds shows as "Best Time: 01:23.250".
                         bestTimeLabel.text = "Best Time: " + timeSpan.Minutes.ToString("00") + ":" + timeSpan.Seconds.ToString("00") + "." + timeSpan.Milliseconds.ToString("000");
                     }
