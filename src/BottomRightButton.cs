@@ -15,8 +15,8 @@ public class BottomRightButton : Button {
         
         // Integer arithmetic: width of the screen at a 320-unit height, e.g. 1136x640 gives 568,
         // so no shift; narrower screens shift the button left by half the difference.
-        float scaledWidth = 320 * Screen.width / Screen.height;
-        float leftSpace = 568 - scaledWidth; 
+        float scaledWidth = Globals.HEIGHT * Screen.width / Screen.height;
+        float leftSpace = Globals.WIDTH - scaledWidth; 
 
         transform.position = new Vector3(transform.position.x - leftSpace/2, transform.position.y, transform.position.z);
 

@@ -10,7 +10,7 @@ using UnityEngine;
 public class WorldMap : AnimatedBehaviour {
 
 	/// <summary>
-	/// Map size in world units. ClampPositionToMap hardcodes the same numbers.
+	/// Map size in world units.
 	/// </summary>
 	public const int WIDTH = 2272;
 	public const int HEIGHT = 1280;
@@ -157,7 +157,7 @@ public class WorldMap : AnimatedBehaviour {
     /// Keeps a 568x320 view inside the map: half-widths 284 and 160, with Y negative.
     /// </summary>
     public Vector2 ClampPositionToMap(Vector2 position) {
-        return new Vector2(Mathf.Clamp(position.x, 284, 2272-284), Mathf.Clamp(position.y, -1280 + 160, -160));
+        return new Vector2(Mathf.Clamp(position.x, 284, WIDTH-284), Mathf.Clamp(position.y, -HEIGHT + 160, -160));
     }
 
     public void DeselectNode() {

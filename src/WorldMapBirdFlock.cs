@@ -73,13 +73,13 @@ public class WorldMapBirdFlock : AnimatedBehaviour {
         
         // Start and end points are in screen-size units (568x320) with Y negated, e.g. starty 5.5
         // gives y = -1760.
-        bottomSprite.position = middleSprite.position = topSprite.position = new Vector2(568 * startx, -320 * starty);
+        bottomSprite.position = middleSprite.position = topSprite.position = new Vector2(Globals.WIDTH * startx, -Globals.HEIGHT * starty);
 
 		topSprite.GetComponent<SpriteRenderer>().color = Color.white;
 		middleSprite.GetComponent<SpriteRenderer>().color = Color.white;
 		bottomSprite.GetComponent<SpriteRenderer>().color = Color.white;
         
-        Vector2 endPosition = new Vector2(568 * endx, -320 * endy);
+        Vector2 endPosition = new Vector2(Globals.WIDTH * endx, -Globals.HEIGHT * endy);
 
 
         Run(new SequenceAnimation(new DelayAnimation(0.5f), new BlockAnimation(delegate {

@@ -26,8 +26,8 @@ public class WorldMapDifficultyButton : Button {
 
         // Shifts the button by half the difference between the 568-wide design and the actual
         // screen width, so it stays anchored on wider or narrower screens.
-        float width = 320 * Screen.width / Screen.height;
-		float difference = 568 - width;
+        float width = Globals.HEIGHT * Screen.width / Screen.height;
+		float difference = Globals.WIDTH - width;
 		transform.position = new Vector3(transform.position.x + difference/2, transform.position.y, transform.position.z);
         
         buttonFinalSprite = transform.FindChild("ButtonFinal");
