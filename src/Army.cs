@@ -116,7 +116,7 @@ public class Army : MonoBehaviour {
 		case State.Moving: {
 			Vector2 point = currentPath.points[pointIndex+1];
 
-			Vector2 v = (Vector2)point - (Vector2)knight.transform.position;
+			Vector2 v = point - (Vector2)knight.transform.position;
 			// A path point counts as reached within 2 units; at 120 units per second this stays
 			// above one frame's step at normal frame rates.
 			if (v.magnitude < 2) {

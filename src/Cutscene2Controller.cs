@@ -176,7 +176,6 @@ public class Cutscene2Controller : InputController
       // Moves to state 7, which waits for the wheel speed to reach zero.
       state++;
     } else {
-      // Hurry up stage 5
       timeElapsed = 10000;
       // Skipping during state 5 cuts the wheel's grow-in short, so its scale and both sprite
       // colours are forced to their end values.

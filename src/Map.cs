@@ -158,7 +158,7 @@ public class Map : AnimatedBehaviour {
     Vector2 GetScrollPosition() {
         // Offset of the camera from where it stood at Init; touch points are shifted by this to
         // land in map coordinates after scrolling.
-        return (Vector2) (this.originalCameraPosition - Camera.main.transform.position);
+        return this.originalCameraPosition - Camera.main.transform.position;
     }
 
     public void HideLayerColor(string layerName) {
