@@ -9,14 +9,21 @@ public static class Play
     /// <summary>Starts the level with a fresh save folder (or the one given) and a signed-in player.</summary>
     public static string Start(string level, string saveDir = null)
     {
-        saveDir = saveDir ?? Directory.CreateTempSubdirectory("save").FullName;
-        Environment.SetEnvironmentVariable("GAME_SAVE_DIR", saveDir);
-        PlayerData.SharedInstance = null;
+        saveDir = UseSave(saveDir);
         GooglePlayGames.PlayGamesPlatform.Activate();
         Time.timeScale = 1f;
         UnityEngine.Screen.SetResolution(568, 320, true);
         Application.LoadLevel(level);
         Engine.Frame();
+        return saveDir;
+    }
+
+    /// <summary>Points the game at a save folder, a fresh one unless given, with nothing read from it yet.</summary>
+    public static string UseSave(string saveDir = null)
+    {
+        saveDir = saveDir ?? Directory.CreateTempSubdirectory("save").FullName;
+        Environment.SetEnvironmentVariable("GAME_SAVE_DIR", saveDir);
+        PlayerData.SharedInstance = null;
         return saveDir;
     }
 

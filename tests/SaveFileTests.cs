@@ -15,18 +15,10 @@ public class SaveFileTests
     [DllImport("libc")] static extern int setenv(string name, string value, int overwrite);
     [DllImport("libc")] static extern int unsetenv(string name);
 
-    private static string FreshSave()
-    {
-        string dir = Directory.CreateTempSubdirectory("save").FullName;
-        Environment.SetEnvironmentVariable("GAME_SAVE_DIR", dir);
-        PlayerData.SharedInstance = null;
-        return dir;
-    }
-
     [Fact]
     public void EveryChangeIsSavedAndReadBackAndResetStartsAfresh()
     {
-        FreshSave();
+        Play.UseSave();
         PlayerData data = PlayerData.SharedInstance;
         data.missionsData[1] = new MissionData { difficultiesData = new[] { null, null, new DifficultyData { stars = 2, bestTime = 75f } } };
         data.SetMusicVolume(0f);
@@ -45,7 +37,7 @@ public class SaveFileTests
     [Fact]
     public void ASaveHoldingAForeignTypeIsRefused()
     {
-        string dir = FreshSave();
+        string dir = Play.UseSave();
         using (FileStream file = File.Create(dir + "/PlayerData.gd"))
         {
             new BinaryFormatter().Serialize(file, new List<string> { "x" });
@@ -60,7 +52,7 @@ public class SaveFileTests
     [Fact]
     public void TheIOSSaveFillsAnUnloadedPlayerDataAndUnknownIdsAreIgnored()
     {
-        FreshSave();
+        Play.UseSave();
         string json = Directory.CreateTempSubdirectory("ios").FullName + "/PlayerData.json";
         File.WriteAllText(json, "{\"Difficulty\":\"RedWedding\",\"Map2\":{\"Hard\":{\"Stars\":2,\"BestTime\":81.5}}," +
             "\"ch3\":{},\"ch99\":{},\"Settings\":{\"BackgroundMusicVolume\":0,\"EffectsVolume\":0.5}}");
